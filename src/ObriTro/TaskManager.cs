@@ -1,0 +1,5 @@
+namespace ObriTro {
+	public class TaskManager : CSingleton {
+
+	}
+}

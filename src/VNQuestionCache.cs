@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Holds the current question and its choices, each list joined into one string, e.g. ["a","b"]
+/// becomes "a_b".
+/// </summary>
+public class VNQuestionCache
+{
+	public Dictionary<string, object> convertedChoices;
+
+	public string currentQuestion;
+
+	public void questionOptions(Dictionary<string, List<string>> options)
+	{
+		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		foreach (KeyValuePair<string, List<string>> current in options)
+		{
+			string text = String.Join("_", current.Value.ToArray<string>());
+			// Dictionary.Add throws on a duplicate key; an empty list gives an empty string.
+			dictionary.Add(current.Key, text);
+		}
+		this.convertedChoices = dictionary;
+	}
+
+	public void questionPosted(string item)
+	{
+		this.currentQuestion = item;
+	}
+}
