@@ -257,7 +257,7 @@ public class ADUtilServiceManager : CSingleton
 	System.Collections.IEnumerator RegisterDeviceTokenCoroutine(string deviceToken)
 	{
 		D.Log("UnityLogCat---->start device token BELRENEX live registration");
-		var request = Service.Get<ServerService>().RegisterBELRENEXLiveDeviceToken(deviceToken);
+		var request = Service.Get<ServerService>().RegisterBELRENEXLiveDeviceToken(deviceToken, 0);
         yield return request.UntilDone; 
         var responseType = request.Response.Status;
         if (responseType == StatusCode.Success)
