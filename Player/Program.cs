@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The start: points the stand-in engine at the shipped assets and the data folder (GAME_DATA_PATH, by default
@@ -14,7 +15,8 @@ public static class Program
 		if (string.IsNullOrEmpty(dataDir))
 			dataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
 		EngineHost.Boot(Path.Combine(AppContext.BaseDirectory, "Assets"), dataDir);
-		// Layouts: register the scenes and prefabs, then load the start scene here.
+		GameLayouts.Register();
+		SceneManager.LoadScene(SceneService.START_SCENE);
 		return EngineHost.RunCommands(Console.In);
 	}
 }
