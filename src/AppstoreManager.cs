@@ -370,13 +370,10 @@ public class AppstoreManager : MonoBehaviour
 		// FileMode.Create replaces the whole file on every save.
 		using(FileStream stream = new FileStream(fullpath, System.IO.FileMode.Create)){	
 			try	{
-				stream.BeginWrite(data, 0, data.Length, OnWriteBytesComplete, stream);			}			
+				stream.Write(data, 0, data.Length);			}			
 			catch (SystemException ex)			{
 				Debug.Log("Exception occoured while writing" + ex.Message);			}			finally				{				stream.Close();				}
 		}
 	}
-
-	private static void OnWriteBytesComplete (IAsyncResult AsyncResult)
-	{		FileStream fs = (FileStream) AsyncResult.AsyncState;		fs.EndWrite(AsyncResult);	}
 #endregion
 }

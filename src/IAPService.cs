@@ -94,8 +94,8 @@ public class IAPService : ObriTro.CSingleton<IAPService>
 
 	/// <summary>
 	/// Stores itemsToLoad as the reference list used to fill in ID and productType after prices
-	/// arrive, and to validate purchases. Marks the shop as IAP, which neither price callback
-	/// branch handles, so loading flags and dictionaries stay untouched.
+	/// arrive, and to validate purchases. Marks the shop as Gems, so the prices fill the gem
+	/// dictionary.
 	/// </summary>
 	public void LoadProductList(List<AppstoreItem> itemsToLoad) {
 
@@ -103,7 +103,7 @@ public class IAPService : ObriTro.CSingleton<IAPService>
 		
 		List<AppstoreItem> appStoreItem = new List<AppstoreItem>();
 		m_IAPObjectList = itemsToLoad;
-		m_currentShop = ShopState.ShopStateIAP;
+		m_currentShop = ShopState.ShopStateGems;
 		
         // Items are queued only while the gem dictionary is empty; once it holds entries, an empty
         // list is passed on to the coroutine.

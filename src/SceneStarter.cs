@@ -126,6 +126,7 @@ public class SceneStarter : MonoBehaviour, IGameLoader {
         if(m_downloadStarted == false)
         {
             m_downloadStarted = true;
+            this.StartTask(CheckAndDownloadPrerequiredAssetsCoroutine());
             Configure();
         }
     }

@@ -387,7 +387,7 @@ public class TreeTask : Task
 	}
 
 	/// <summary>
-	/// Stays on a node only while both it and its parent's branch are running. Otherwise, unless
+	/// Stays on a node while it or its parent's branch is running. Once both have finished, unless
 	/// paused, it moves to the next trunk or ends.
 	/// </summary>
 	private IEnumerator doTaskWaitUnitlAllFinished()
@@ -401,7 +401,7 @@ public class TreeTask : Task
 	
 		while (m_running)
 		{
-			if (m_currentTrunk.Running && isSiblinRunning(m_currentTrunk))
+			if (m_currentTrunk.Running || isSiblinRunning(m_currentTrunk))
 			{	
 				if (m_paused)
 				{

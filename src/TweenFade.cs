@@ -170,7 +170,7 @@ public class TweenFade : MonoBehaviour
 
     /// <summary>
     /// Also overwrites fromAlpha/toAlpha and fadeTime, so later enables reuse these settings;
-    /// enabling here starts a fade through OnEnable and then a second task runs the same sequence.
+    /// the fade that enabling starts through OnEnable is stopped, so only this task's sequence runs.
     /// </summary>
     public IEnumerator FadeInCoroutine(float time = 0.5f)
     {
@@ -181,6 +181,7 @@ public class TweenFade : MonoBehaviour
         fadeTime = time;
 
         Init();
+        StopCoroutine("FadeSequence");
 
         LerpT = 0;
         yield return this.StartTask(FadeSequence()).UntilDone;
@@ -198,6 +199,7 @@ public class TweenFade : MonoBehaviour
         fadeTime = time;
 
         Init();
+        StopCoroutine("FadeSequence");
 
         LerpT = 0;
         yield return this.StartTask(FadeSequence()).UntilDone;

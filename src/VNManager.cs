@@ -411,6 +411,7 @@ public class VNManager : MonoBehaviour {
                     
             case VNActions.gotochapter:
 				toState = VNManagerState.FORCE_TRANSITION;
+                GameUtility.GetGamePlayer().isLoadGame = false;
                 m_nextStageValue = int.Parse(currentItem.Value);
 				this.StartTask (fadeChangeChapter ());
                 break;
@@ -618,8 +619,8 @@ public class VNManager : MonoBehaviour {
 		if (autonext) {
 			NextCommandReceived();
 		} else if ( m_isAutoNextAfterTransition) {
-			NextCommandReceived();
 			m_isAutoNextAfterTransition = false;
+			NextCommandReceived();
 		}
 	}
 

@@ -8,7 +8,7 @@ using UnityExtensions;
 namespace ObriTro
 {
 	/// <summary>
-	/// Lazily created singleton that drives loading through the statuses Login (first session
+	/// Lazily created singleton that drives loading through the statuses GetTime, Login (first session
 	/// only), Connect and Fetched_User_Data, and reports progress and failures to the configured
 	/// IGameLoader.
 	/// </summary>
@@ -174,6 +174,8 @@ namespace ObriTro
 					}
 				}
 			}
+			m_loadingStatus = GameLoadingStatus.GetTime;
+			Service.Get<ServerService>().GetTime(0, new BELRENEXAction(this.GetTimeCompleted));
 		}
 	}
 

@@ -256,7 +256,7 @@ namespace ObriTro
                         unChangeTime += Time.deltaTime;
                     }
 
-                    yield return www;
+                    yield return null;
                 }
 
                 m_requestTime = Time.time - startTime;

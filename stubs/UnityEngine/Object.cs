@@ -29,7 +29,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, null, position); }
 
-		public static void Destroy(Object obj, float t = 0f) { if (obj) Engine.QueueDestroy(obj, Time.time + t); }
+		public static void Destroy(Object obj, float t = 0f) { if (obj) Engine.QueueDestroy(obj, Time.now + t); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -152,7 +152,7 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(c => c == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(c => c.owner == this); }
 
-		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Time.time + time, frame = Time.frameCount }); }
+		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Time.now + time, frame = Time.frameCount }); }
 	}
 
 	public sealed class Coroutine : YieldInstruction
