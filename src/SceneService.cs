@@ -60,11 +60,13 @@ public class SceneService : CSingleton
 
 	/// <summary>
 	/// Starts the game over from sceneName (the start screen when empty): SceneStarter runs its
-	/// first-start set-up again, which loads the default player and shows the menu buttons.
+	/// first-start set-up again, which loads the default player and shows the menu buttons; the
+	/// story's looping sound stops.
 	/// </summary>
 	public void Restart(string sceneName = "")
 	{
 		SceneStarter.ServicesLoaded = false;
+		Service.Get<SoundService>().stopLoopingSound();
 		LoadScene(string.IsNullOrEmpty(sceneName) ? START_SCENE : sceneName);
 	}
 

@@ -269,6 +269,9 @@ public class VNManager : MonoBehaviour {
 			}
 			else if(m_nextStageValue<3)
 			{
+				// Skip mode keeps calling while the chapter changes; the change under way is left to finish.
+				if (m_currentState == VNManagerState.FORCE_TRANSITION)
+					return;
                 GameUtility.GetGamePlayer().isLoadGame = false;
 				this.StartTask (fadeChangeChapter ());
 			}

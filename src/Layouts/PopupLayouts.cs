@@ -159,7 +159,7 @@ public static partial class GameLayouts
 
 	/// <summary>
 	/// Each Z press adds increaseSpeed / 30 at the engine's 30 frames a second, against a decay of
-	/// 0.5 a second: about eight quick presses fill the bar within the 5 s limit.
+	/// 0.5 a second: seven quick presses fill the bar within the 5 s limit.
 	/// </summary>
 	static GameObject QuicktimeEventOne()
 	{

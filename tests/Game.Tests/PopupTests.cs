@@ -62,6 +62,9 @@ public class PopupTests
 		Assert.Contains("button MenuCanvas/StartButton\n", screens[7]);
 		Assert.Contains("button MenuCanvas/LoadButton\n", screens[7]);
 		Assert.Contains("button MenuCanvas/OptionsButton\n", screens[7]);
+		// The story's rain loop does not follow the player back to the menu.
+		Assert.Contains("sound stop RainLoop", From(output, "click Yes"));
+		Assert.DoesNotContain("clip=RainLoop", screens[7]);
 		Assert.Contains("scene: VNScene", From(output, "click StartButton"));
 		Assert.Contains("text StoryCanvas/TextBox/Text: Rain drums on the old mansion", screens[8]);
 	}
@@ -71,7 +74,7 @@ public class PopupTests
 	{
 		string dir = PlayerRun.NewDataDir();
 		string output = PlayerRun.Run(NewGame
-			+ "key Escape\nclick Save\nwait 0.1\nscreen\nclick Previous\nclick Page10\nscreen\nclick Next\nscreen\nclick Previous\nscreen\n"
+			+ "key Escape\nclick Save\nwait 0.1\nclick Previous\nscreen\nclick Page10\nscreen\nclick Next\nscreen\nclick Previous\nscreen\n"
 			+ "click Page10\nclick SaveLoadButton(Clone)[8]\nwait 0.1\nscreen\nkey Escape\nclick Save\nclick Page10\nwait 0.1\nscreen\n", dir);
 		string[] screens = Screens(output);
 
@@ -80,8 +83,8 @@ public class PopupTests
 		Assert.Equal(8, screens[0].Split('\n').Count(l => l.StartsWith("text SaveLoadCanvas(Clone)/Content/SaveLoadButton(Clone)") && l.EndsWith("/None: Empty")));
 		Assert.Contains("image SaveLoadCanvas(Clone)/Previous sprite=none alpha=0.4", screens[0]);
 		Assert.Contains("image SaveLoadCanvas(Clone)/Next sprite=none alpha=1", screens[0]);
-		Assert.Contains("image SaveLoadCanvas(Clone)/Pages/Page1 ", screens[0]);
 		// Previous on page 1 and Next on page 10 stay put.
+		Assert.Contains("image SaveLoadCanvas(Clone)/Pages/Page1 ", screens[0]);
 		foreach (string screen in new[] { screens[1], screens[2] })
 		{
 			Assert.Contains("image SaveLoadCanvas(Clone)/Pages/Page10 ", screen);

@@ -243,6 +243,22 @@ public class StoryTests
 	}
 
 	/// <summary>
+	/// Skip mode keeps advancing while gotochapter fades to the next chapter: the chapter changes once, and
+	/// chapter 2 keeps its background and characters.
+	/// </summary>
+	[Fact]
+	public void SkipModeThroughAChapterChangeLoadsTheNextChapterOnce()
+	{
+		string output = PlayerRun.Run("wait 3\nclick StartButton\nwait 7\nclick SkipButton\nwait 8\n" + ZPresses
+			+ "wait 1\nclick SkipButton\nwait 8\nscreen\n");
+		string screen = Screens(output)[0];
+
+		Assert.Contains("text StoryCanvas/TextBox/Text: Will you stay and listen to the ghosts?", screen);
+		Assert.Contains("sprite Attic(Clone) sprite=Attic alpha=1", screen);
+		Assert.Contains("spine Rebecca(Clone) anim=Idle", screen);
+	}
+
+	/// <summary>
 	/// A line with [b] [i] nested: typed letter by letter the letters go inside the open tags, a click builds
 	/// the same rich text at once, and the backlog converts the line the same way.
 	/// </summary>
