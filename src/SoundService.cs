@@ -50,25 +50,10 @@ public class SoundService : CSingleton
 		m_loopSource.volume = m_loopVolume * m_sfxVolume;
 	}
 
-	/// <summary>
-	/// The track already playing under this name keeps playing; only its volume and pitch change.
-	/// </summary>
 	public void playBGM(string name, float volume = 1f, float pitch = 1f, int priority = 128)
 	{
 		m_bgmVolume = volume;
-		if (isBGMPlaying(name))
-		{
-			Setup(m_bgmSource, m_bgmSource.clip, m_bgmVolume * m_musicVolume, pitch, priority);
-			return;
-		}
-		AudioClip clip = GetClip(name);
-		if (clip == null)
-		{
-			return;
-		}
-		Setup(m_bgmSource, clip, m_bgmVolume * m_musicVolume, pitch, priority);
-		m_bgmSource.Play();
-		m_bgmName = name;
+		PlayLooped(m_bgmSource, ref m_bgmName, name, m_bgmVolume * m_musicVolume, pitch, priority);
 	}
 
 	public void stopBGM()
@@ -85,19 +70,7 @@ public class SoundService : CSingleton
 	public void playLoopingSound(string name, float volume = 1f, float pitch = 1f, int priority = 128)
 	{
 		m_loopVolume = volume;
-		if (isLoopingSoundPlaying(name))
-		{
-			Setup(m_loopSource, m_loopSource.clip, m_loopVolume * m_sfxVolume, pitch, priority);
-			return;
-		}
-		AudioClip clip = GetClip(name);
-		if (clip == null)
-		{
-			return;
-		}
-		Setup(m_loopSource, clip, m_loopVolume * m_sfxVolume, pitch, priority);
-		m_loopSource.Play();
-		m_loopName = name;
+		PlayLooped(m_loopSource, ref m_loopName, name, m_loopVolume * m_sfxVolume, pitch, priority);
 	}
 
 	public void stopLoopingSound()
@@ -109,6 +82,26 @@ public class SoundService : CSingleton
 	public bool isLoopingSoundPlaying(string name)
 	{
 		return m_loopName == name && m_loopSource.isPlaying;
+	}
+
+	/// <summary>
+	/// The track already playing under this name keeps playing; only its volume and pitch change.
+	/// </summary>
+	private void PlayLooped(AudioSource source, ref string playing, string name, float volume, float pitch, int priority)
+	{
+		if (playing == name && source.isPlaying)
+		{
+			Setup(source, source.clip, volume, pitch, priority);
+			return;
+		}
+		AudioClip clip = GetClip(name);
+		if (clip == null)
+		{
+			return;
+		}
+		Setup(source, clip, volume, pitch, priority);
+		source.Play();
+		playing = name;
 	}
 
 	/// <summary>

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using Xunit;
 
 /// <summary>
 /// Plays the start (Player) in its own process, as a player would: the commands go to its standard
@@ -41,5 +43,26 @@ public static class PlayerRun
 				throw new Exception("Player exited with " + process.ExitCode + ":\n" + output.Result + "\n" + error.Result);
 			return output.Result;
 		}
+	}
+
+	public const string ZPresses = "key Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\n";
+
+	/// <summary>
+	/// What each "screen" command printed, in order.
+	/// </summary>
+	public static string[] Screens(string output)
+	{
+		return output.Replace("\r", "").Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0] + "\n").ToArray();
+	}
+
+	/// <summary>
+	/// What was printed from the first echo of command on.
+	/// </summary>
+	public static string From(string output, string command)
+	{
+		string text = output.Replace("\r", "");
+		int at = text.IndexOf("> " + command + "\n");
+		Assert.True(at >= 0, "no command " + command);
+		return text.Substring(at);
 	}
 }

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static PlayerRun;
 
 /// <summary>
 /// The popups (issue 6) played through Player as a player would: side menu, save, load, backlog,
@@ -19,20 +20,6 @@ public class PopupTests
 	/// </summary>
 	const string ToTapChallenge = NewGame + "click SkipButton\nwait 6\n";
 
-	const string ZPresses = "key Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\n";
-
-	static string[] Screens(string output)
-	{
-		return output.Replace("\r", "").Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0] + "\n").ToArray();
-	}
-
-	static string From(string output, string command)
-	{
-		string text = output.Replace("\r", "");
-		int at = text.IndexOf("> " + command + "\n");
-		Assert.True(at >= 0, "no command " + command);
-		return text.Substring(at);
-	}
 
 	[Fact]
 	public void SideMenuOpensByEscapeRightClickOrButtonAndQuitReturnsToAWorkingStartScreen()

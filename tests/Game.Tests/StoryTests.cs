@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using Xunit;
+using static PlayerRun;
 
 /// <summary>
 /// The start screen and the story (issue 5), played through Player as a player would: clicks, keys and
@@ -8,26 +9,6 @@ using Xunit;
 /// </summary>
 public class StoryTests
 {
-	const string ZPresses = "key Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\nkey Z\n";
-
-	/// <summary>
-	/// What each "screen" command printed, in order.
-	/// </summary>
-	static string[] Screens(string output)
-	{
-		return output.Replace("\r", "").Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0] + "\n").ToArray();
-	}
-
-	/// <summary>
-	/// What was printed from the first echo of command on.
-	/// </summary>
-	static string From(string output, string command)
-	{
-		string text = output.Replace("\r", "");
-		int at = text.IndexOf("> " + command + "\n");
-		Assert.True(at >= 0, "no command " + command);
-		return text.Substring(at);
-	}
 
 	[Fact]
 	public void StartScreenShowsTheMenuAfterTheSplashAndEscapeOrRightClickClosesPopups()
