@@ -106,10 +106,9 @@ namespace Spine
 
 	public delegate void StartEndDelegate(AnimationState state, int trackIndex);
 	public delegate void EventDelegate(AnimationState state, int trackIndex, Event e);
-	public delegate void CompleteDelegate(AnimationState state, int trackIndex, int loopCount);
 
 	/// <summary>
-	/// Tracks advance in game time: events fire as their times pass, Complete at each end of the animation, and a
+	/// Tracks advance in game time: events fire as their times pass, and a
 	/// non-looping track is cleared after its duration, raising End (as replacing or clearing a track does).
 	/// </summary>
 	public class AnimationState
@@ -119,7 +118,6 @@ namespace Spine
 		public float TimeScale = 1f;
 		public event StartEndDelegate End;
 		public event EventDelegate Event;
-		public event CompleteDelegate Complete;
 
 		internal AnimationState(SkeletonData data) { this.data = data; }
 
@@ -163,15 +161,12 @@ namespace Spine
 							float t = ev.Time + k * dur;
 							if (t > last && t <= now && tracks[i] == e) Event?.Invoke(this, i, ev);
 						}
-					int c0 = (int)Math.Floor(Math.Max(last, 0) / dur), c1 = (int)Math.Floor(now / dur);
-					if (c1 > c0 && tracks[i] == e) Complete?.Invoke(this, i, c1);
 					continue;
 				}
 				foreach (Event ev in e.Animation.events.ToArray())
 					if (ev.Time > last && ev.Time <= now && tracks[i] == e) Event?.Invoke(this, i, ev);
 				if (last < dur && now >= dur && tracks[i] == e)
 				{
-					Complete?.Invoke(this, i, 1);
 					if (tracks[i] == e) ClearTrack(i);
 				}
 			}

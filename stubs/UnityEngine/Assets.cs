@@ -11,11 +11,10 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		internal byte[] data = new byte[0];
-		public byte[] bytes { get { return data; } }
 		public string text { get { return Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); } }
 	}
 
-	public enum TextureFormat { RGBA32 = 4, ASTC_RGBA_12x12 = 59 }
+	public enum TextureFormat { ASTC_RGBA_12x12 = 59 }
 
 	public class Texture : Object
 	{
@@ -40,9 +39,7 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, name = texture.name }; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { name = texture.name }; }
 	}
 
 	/// <summary>A clip is silent; its length comes from the WAV header.</summary>

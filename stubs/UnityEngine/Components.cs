@@ -44,13 +44,9 @@ namespace UnityEngine
 			paused = true;
 			EngineHost.Print("sound pause " + m_clip.name);
 		}
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-		{
-			if (clip != null) EngineHost.Print("sound oneshot " + clip.name + " volume=" + N(m_volume * volumeScale));
-		}
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Loop = 2 }
 
 	public class AnimationClip : Object
 	{
@@ -75,7 +71,7 @@ namespace UnityEngine
 		double startedAt;
 		float startTime;
 
-		public AnimationClip clip { get { return m_clip; } set { m_clip = value; } }
+		public AnimationClip clip { get { return m_clip; } }
 
 		List<AnimationState> States
 		{
@@ -119,7 +115,6 @@ namespace UnityEngine
 		public bool isPaused { get; private set; }
 		public void Play() { isPlaying = true; isPaused = false; }
 		public void Pause() { if (isPlaying) isPaused = true; }
-		public void Stop() { isPlaying = isPaused = false; }
 		public void Clear() { }
 	}
 
@@ -131,8 +126,7 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-		public void SetFloat(string name, float value) { floats[name] = value; }
+		public void SetFloat(string name, float value) { }
 	}
 
 	public class Renderer : Component
@@ -140,7 +134,7 @@ namespace UnityEngine
 		[SerializeField] bool m_Enabled = true;
 		Material m_material;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public Material material { get { return m_material ?? (m_material = new Material { name = name + " (Instance)" }); } set { m_material = value; } }
+		public Material material { get { return m_material ?? (m_material = new Material { name = name + " (Instance)" }); } }
 	}
 
 	public sealed class SpriteRenderer : Renderer

@@ -276,7 +276,7 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 
-		internal static Object Clone(Object original, Transform parent, Vector3? position)
+		internal static Object Clone(Object original, Vector3? position)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -295,7 +295,6 @@ namespace UnityEngine
 				root.name = src.name + "(Clone)";
 				foreach (var pair in map.ToArray())
 					if (pair.Key is Component c) Serial.Copy(c, (Component)pair.Value, map);
-				if (parent != null) root.transform.SetParent(parent, false);
 				if (position.HasValue) root.transform.position = position.Value;
 			}
 			finally { defer--; }

@@ -20,7 +20,7 @@ namespace UnityEngine
 	{
 		static bool quitRequested;
 
-		public static float FrameStep { get; set; } = 1f / 30f;
+		public static float FrameStep { get; } = 1f / 30f;
 		public static TextWriter Out { get; set; } = Console.Out;
 		public static bool HasQuit { get; private set; }
 
@@ -60,9 +60,6 @@ namespace UnityEngine
 			while (!done() && !HasQuit && Time.now < end - 1e-6) Frame();
 			return done();
 		}
-
-		/// <summary>Sends OnApplicationPause(paused) to every active script, as a mobile app going to (or back from) the background.</summary>
-		public static void ApplicationPause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 
 		internal static void RequestQuit()
 		{

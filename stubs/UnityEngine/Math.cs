@@ -14,8 +14,6 @@ namespace UnityEngine
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(float d, Vector2 a) { return a * d; }
-		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static bool operator ==(Vector2 a, Vector2 b) { return a.x == b.x && a.y == b.y; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Vector2 v && v == this; }
@@ -32,13 +30,11 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z = 0f) { this.x = x; this.y = y; this.z = z; }
-		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		internal float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 		public static bool operator ==(Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
 		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
@@ -57,9 +53,7 @@ namespace UnityEngine
 	[Serializable]
 	public struct Quaternion
 	{
-		public float x, y, z, w;
-		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
+		public static Quaternion identity { get { return new Quaternion(); } }
 	}
 
 	[Serializable]

@@ -58,7 +58,6 @@ namespace UnityEngine
 		Dictionary<string, string> m_headers = new Dictionary<string, string>();
 		AssetBundle m_bundle;
 
-		public string url { get; private set; }
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return done ? m_error : null; } }
@@ -69,10 +68,8 @@ namespace UnityEngine
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
 			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
 				string path = Uri.UnescapeDataString(url.Substring(7));

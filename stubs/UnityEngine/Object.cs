@@ -25,9 +25,8 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, null, position); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position); }
 
 		public static void Destroy(Object obj, float t = 0f) { if (obj) Engine.QueueDestroy(obj, Time.now + t); }
 
@@ -64,7 +63,6 @@ namespace UnityEngine
 		void Attach(Component c) { c.go = this; comps.Add(c); if (c is Transform t) m_transform = t; }
 
 		public Transform transform { get { return m_transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return !destroyed && active && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); } }
 
@@ -99,7 +97,7 @@ namespace UnityEngine
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { return comps.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
 		public T[] GetComponents<T>() { return comps.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return Engine.Tree(this, !includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
@@ -118,9 +116,8 @@ namespace UnityEngine
 		public Transform transform { get { return go.transform; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
+		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 	}
 
@@ -148,8 +145,6 @@ namespace UnityEngine
 			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
 		}
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(c => c.owner == this && c.methodName == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(c => c.owner == this && c.routine == routine); }
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(c => c == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(c => c.owner == this); }
 
 		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, due = Time.now + time, frame = Time.frameCount }); }

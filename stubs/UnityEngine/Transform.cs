@@ -19,9 +19,8 @@ namespace UnityEngine
 			foreach (Transform c in children) c.m_parent = this;
 		}
 
-		public Transform parent { get { return m_parent; } set { SetParent(value); } }
+		public Transform parent { get { return m_parent; } }
 		internal Transform root { get { return m_parent == null ? this : m_parent.root; } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		internal bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 

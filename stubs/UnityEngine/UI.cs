@@ -122,8 +122,8 @@ namespace UnityEngine.UI
 		[SerializeField] Graphic m_TargetGraphic;
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
-		public Image image { get { return (m_TargetGraphic ?? (m_TargetGraphic = GetComponent<Graphic>())) as Image; } set { m_TargetGraphic = value; } }
+		public ColorBlock colors { get { return m_Colors; } }
+		public Image image { get { return (m_TargetGraphic ?? (m_TargetGraphic = GetComponent<Graphic>())) as Image; } }
 
 		public virtual bool IsInteractable()
 		{
@@ -138,7 +138,7 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
+		public ButtonClickedEvent onClick { get { return m_OnClick; } }
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
@@ -186,7 +186,7 @@ namespace UnityEngine.UI
 		[SerializeField] float m_Value;
 		[SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+		public SliderEvent onValueChanged { get { return m_OnValueChanged; } }
 		public float value
 		{
 			get { return m_Value; }
