@@ -211,11 +211,7 @@ public class PopupService : CSingleton
 
 	private GameObject CreateLayer(string name, int sortingOrder, Color color, bool catchClicks)
 	{
-		GameObject layer = new GameObject(name, typeof(RectTransform));
-		layer.AddComponent<Canvas>().sortingOrder = sortingOrder;
-		RectTransform rect = layer.GetComponent<RectTransform>();
-		rect.anchorMin = Vector2.zero;
-		rect.anchorMax = Vector2.one;
+		GameObject layer = LayoutKit.Canvas(name, sortingOrder);
 		Image image = layer.AddComponent<Image>();
 		image.color = color;
 		image.raycastTarget = catchClicks;

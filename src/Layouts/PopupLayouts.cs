@@ -85,9 +85,9 @@ public static partial class GameLayouts
 		VNOptions options = root.AddComponent<VNOptions>();
 		Transform t = Image(root.transform, "Panel", "Popups/Panel").transform;
 		ToggleGroup group = t.gameObject.AddComponent<ToggleGroup>();
-		options.Set("m_textSpdSlider", Labelled(Slider(t, "TextSpeed"), "Text speed"))
-			.Set("m_BGMSoundSlider", Labelled(Slider(t, "BGMVolume"), "Music"))
-			.Set("m_soundFXSlider", Labelled(Slider(t, "SoundVolume"), "Sound"))
+		options.Set("m_textSpdSlider", Slider(t, "TextSpeed", "Text speed"))
+			.Set("m_BGMSoundSlider", Slider(t, "BGMVolume", "Music"))
+			.Set("m_soundFXSlider", Slider(t, "SoundVolume", "Sound"))
 			.Set("m_fullScreenDisplay", Radio(t, "FullScreen", "Full screen", group, options, true))
 			.Set("m_windowScreenDisplay", Radio(t, "Windowed", "Windowed", group, options, false));
 		Button(t, "Save", options.SaveSettings, "Save");
@@ -96,21 +96,12 @@ public static partial class GameLayouts
 		return root;
 	}
 
-	static Slider Labelled(Slider slider, string label)
-	{
-		Text(slider.transform, "Label", label);
-		return slider;
-	}
-
 	static RadButton Radio(Transform parent, string name, string label, ToggleGroup group, VNOptions options, bool isOn)
 	{
-		GameObject go = Node(name, parent);
-		go.AddComponent<Image>();
-		RadButton toggle = go.AddComponent<RadButton>();
+		RadButton toggle = Toggle<RadButton>(parent, name, label);
 		toggle.group = group;
 		toggle.Set("m_IsOn", isOn);
 		toggle.onValueChanged.AddListener(on => options.ToggleClicked());
-		Text(go.transform, "Label", label);
 		return toggle;
 	}
 

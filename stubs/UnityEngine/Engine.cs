@@ -54,6 +54,8 @@ namespace UnityEngine
 
 		internal static List<GameObject> Objects(bool activeOnly = false) { return roots.ToArray().SelectMany(r => Tree(r, activeOnly)).ToList(); }
 
+		static List<MonoBehaviour> Behaviours() { return Objects(true).SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToList(); }
+
 		internal static string RawPath(GameObject g) { return g.transform.parent == null ? g.name : RawPath(g.transform.parent.gameObject) + "/" + g.name; }
 
 		// ---- lifecycle ----
@@ -234,7 +236,7 @@ namespace UnityEngine
 			try
 			{
 				Guard(beforeUpdate);
-				var list = Objects(true).SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToList();
+				var list = Behaviours();
 				foreach (MonoBehaviour mb in list) if (!mb.started && Live(mb)) { mb.started = true; Call(mb, "Start"); }
 				foreach (MonoBehaviour mb in list) if (mb.started && Live(mb)) Call(mb, "Update");
 				Guard(afterUpdate);
@@ -247,7 +249,7 @@ namespace UnityEngine
 					if (FindMethod(i.owner.GetType(), i.method) == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
 					else Call(i.owner, i.method);
 				}
-				foreach (MonoBehaviour mb in Objects(true).SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToList()) if (mb.started && Live(mb)) Call(mb, "LateUpdate");
+				foreach (MonoBehaviour mb in Behaviours()) if (mb.started && Live(mb)) Call(mb, "LateUpdate");
 				endOfFrame = true;
 				ResumeCoroutines();
 				endOfFrame = false;
@@ -270,7 +272,7 @@ namespace UnityEngine
 
 		internal static void Broadcast(string message, object arg)
 		{
-			foreach (MonoBehaviour mb in Objects(true).SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToList())
+			foreach (MonoBehaviour mb in Behaviours())
 				if (!mb.destroyed) Call(mb, message, arg);
 		}
 
