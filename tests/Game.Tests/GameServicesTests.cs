@@ -1,8 +1,5 @@
-using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using ObriTro;
 using UnityEngine;
@@ -16,18 +13,18 @@ public class GameServicesTests
 	/// </summary>
 	private static void Boot(params string[] clips)
 	{
-		string root = Path.Combine(Path.GetTempPath(), "game-services-" + Guid.NewGuid().ToString("N"));
-		string sounds = Path.Combine(root, "Assets", "Resources", "Sounds");
+		string sounds = Path.Combine(Path.GetDirectoryName(FrameworkTests.BootEngine()), "Assets", "Resources", "Sounds");
 		Directory.CreateDirectory(sounds);
 		foreach (string clip in clips)
 		{
 			File.WriteAllBytes(Path.Combine(sounds, clip + ".wav"), SilentWav(8000));
 		}
-		EngineHost.Boot(Path.Combine(root, "Assets"), Path.Combine(root, "data"));
-		((IDictionary)typeof(Service).GetField("s_serviceMap", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 	}
 
-	private static byte[] SilentWav(int samples)
+	/// <summary>
+	/// A silent 8 kHz mono clip of samples samples.
+	/// </summary>
+	internal static byte[] SilentWav(int samples)
 	{
 		MemoryStream stream = new MemoryStream();
 		BinaryWriter w = new BinaryWriter(stream);

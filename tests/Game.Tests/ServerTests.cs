@@ -385,16 +385,6 @@ public class ServerDownloadTests : ServerTestBase, IMultiDownloader
 [Collection("Engine")]
 public class ServerAssetTests : ServerTestBase
 {
-	private static byte[] Wav()
-	{
-		var ms = new MemoryStream();
-		var w = new BinaryWriter(ms);
-		w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + 800); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-		w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-		w.Write(Encoding.ASCII.GetBytes("data")); w.Write(800); w.Write(new byte[800]);
-		return ms.ToArray();
-	}
-
 	private static byte[] Bundle(params string[] entries)
 	{
 		var ms = new MemoryStream();
@@ -402,7 +392,7 @@ public class ServerAssetTests : ServerTestBase
 			foreach (string name in entries)
 				using (Stream s = zip.CreateEntry(name).Open())
 				{
-					byte[] data = name.EndsWith(".wav") ? Wav() : Encoding.UTF8.GetBytes("text of " + name);
+					byte[] data = name.EndsWith(".wav") ? GameServicesTests.SilentWav(800) : Encoding.UTF8.GetBytes("text of " + name);
 					s.Write(data, 0, data.Length);
 				}
 		return ms.ToArray();
@@ -422,7 +412,7 @@ public class ServerAssetTests : ServerTestBase
 	{
 		string resources = Path.Combine(Path.GetDirectoryName(m_data), "Assets", "Resources");
 		Directory.CreateDirectory(Path.Combine(resources, "Sounds"));
-		File.WriteAllBytes(Path.Combine(resources, "Sounds", "Click.wav"), Wav());
+		File.WriteAllBytes(Path.Combine(resources, "Sounds", "Click.wav"), GameServicesTests.SilentWav(800));
 		Directory.CreateDirectory(Path.Combine(resources, "DLC"));
 		File.WriteAllText(Path.Combine(resources, "DLC", "SoundList.txt"), "name^category\nIntro^2\nWin_Big^2\nreel_bg^3\ntutorial^0\n");
 		Fetch("Bundles/", "ui.assetbundle", Bundle("Banner.txt", "Click.wav"));
