@@ -72,6 +72,12 @@ public static partial class GameLayouts
 		Button gallery = Button(menu, "GalleryButton", null, "Gallery");
 		Button credits = Button(menu, "CreditsButton", starter.CreditsScreen, "Credits");
 		Button exit = Button(menu, "ExitButton", starter.Exit, "Exit");
+		// Each button's image is its hover highlight, hidden until the pointer enters.
+		foreach (Button b in new[] { start, load, options, gallery, credits, exit })
+		{
+			b.image.color = new Color(1f, 1f, 1f, 0f);
+			b.gameObject.AddComponent<OnMouseFunctions>();
+		}
 		// Shown by SceneStarter once the game data is loaded.
 		start.gameObject.SetActive(false);
 		load.gameObject.SetActive(false);

@@ -14,7 +14,7 @@ public class StoryTests
 	public void StartScreenShowsTheMenuAfterTheSplashAndEscapeOrRightClickClosesPopups()
 	{
 		string dir = PlayerRun.NewDataDir();
-		string output = PlayerRun.Run("screen\nwait 3\nscreen\nclick LoadButton\nscreen\nkey Escape\nscreen\n"
+		string output = PlayerRun.Run("screen\nwait 3\nhover StartButton\nscreen\nleave StartButton\nclick LoadButton\nhover LoadButton\nscreen\nkey Escape\nscreen\n"
 			+ "click LoadButton\nmouse 1\nscreen\nclick ExitButton\nscreen\n", dir);
 		string[] screens = Screens(output);
 
@@ -25,6 +25,13 @@ public class StoryTests
 			Assert.Contains("button MenuCanvas/" + name + "Button\n", screens[1]);
 		Assert.Contains("audio Service clip=LetterMainTheme volume=0.75 loop", screens[1]);
 		Assert.Contains("spine Chandelier anim=Chadelier alpha=1", screens[1]);
+
+		// A hovered button shows its highlight; its sound plays only while the button is enabled.
+		Assert.Contains("image MenuCanvas/StartButton sprite=none alpha=1", screens[1]);
+		Assert.Contains("sound play MouseHoverButton", From(output, "hover StartButton").Split("\n> ")[0]);
+		Assert.DoesNotContain("image MenuCanvas/StartButton", screens[2]);
+		Assert.Contains("image MenuCanvas/LoadButton sprite=none alpha=1", screens[2]);
+		Assert.DoesNotContain("MouseHoverButton", From(output, "hover LoadButton").Split("\n> ")[0]);
 
 		Assert.Contains("SaveLoadCanvas(Clone)", screens[2]);
 		Assert.Contains("button MenuCanvas/StartButton disabled", screens[2]);
