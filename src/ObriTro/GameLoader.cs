@@ -250,6 +250,7 @@ namespace ObriTro
                     {
                         ResponseStatus gamestate = new ResponseStatus(StatusCode.GAME_STATE_NOT_LOADED, string.Empty);
                         M_gameLoader.LoadingFailed(m_loadingStatus, gamestate);
+                        return;
                     }
                 }
                 catch(SystemException ex)
@@ -510,7 +511,7 @@ namespace ObriTro
 		if(httpResponse.IsSuccess()) 
 		{
 			string response = httpResponse.GetDecodedResponse();
-			Debug.Log("MigrateSocial successful response = " + response);
+			Debug.Log("MigrateSocial successful");
 			LoginResponse resp = JsonReader.Deserialize<LoginResponse>(response);
 			// Login successfull save player key 
 			UtilityBinding.storePlayerKey(resp.player_key);
@@ -549,7 +550,7 @@ namespace ObriTro
 		if(httpResponse.IsSuccess()) 
 		{
 			string response = httpResponse.GetDecodedResponse();
-			Debug.Log("MigrateDevice successful response " + response);
+			Debug.Log("MigrateDevice successful");
 			LoginResponse resp = JsonReader.Deserialize<LoginResponse>(response);
 			m_gamestate.GamePlayer.previous_online_time = m_gamestate.GamePlayer.last_online_time;
 			m_gamestate.GamePlayer.last_online_time = resp.last_login;
@@ -598,7 +599,7 @@ namespace ObriTro
 	private void LoginToBELRENEXLiveRequestCompleted(object[] param)
 	{
         HttpResponse httpResponse = param[0] as HttpResponse;
-        Debug.Log("loginToBELRENEXLiveRequestCompleted Response =  " + httpResponse.ResponseData);
+        Debug.Log("loginToBELRENEXLiveRequestCompleted status " + httpResponse.Status);
 
 		if (httpResponse.IsSuccess())
 		{

@@ -111,7 +111,8 @@ namespace ObriTro
 				{
 					PersistData(slotID);
 				}
-				PersistData(slotID); // saves whatever data is immediacy available at the end of the loop..
+				else if(!is_writing && !player.isSaveDisable)
+					PersistData(slotID); // saves whatever data is immediacy available at the end of the loop..
           
 				// check the game state for updates... if auto save is runningc
 				if(_ISAUTOSAVE)
@@ -171,15 +172,18 @@ namespace ObriTro
 					fs.SetLength(unziptext.Length);
 					fs.Flush();
 					
-					// While set, the dirty-triggered save in CheckDirtyData is skipped until
-					// OnWriteBytesComplete clears it.
+					// While set, the saves in CheckDirtyData are skipped until the write ends.
 					is_writing = true;
-					fs.BeginWrite(unziptext, 0/* offeset */, unziptext.Length, new AsyncCallback(this.OnWriteBytesComplete), fs);
+					fs.Write(unziptext, 0/* offeset */, unziptext.Length);
+					fs.Flush();
+					is_writing = false;
 				}
 				catch (SystemException ex)
 				{
 					Debug.Log("Exception occoured while writing" + ex.Message);
 					is_writing = false;
+					// The changes were not written, so the player stays dirty for the next save.
+					player.IsDirty = true;
 				}
 				finally
 				{

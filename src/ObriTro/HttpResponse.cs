@@ -65,7 +65,7 @@ namespace ObriTro
 
 		public void print()
 		{
-			Debug.Log(string.Format("[{0}] {1}\npost: {2}\nstatus: {3} {4}\nresponse: {5}", ServerType, url, post_data, Status, Message, ResponseData));
+			Debug.Log(string.Format("[{0}] {1}\nstatus: {2} {3}", ServerType, url, Status, Message));
 		}
 	}
 

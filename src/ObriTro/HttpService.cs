@@ -81,7 +81,6 @@ namespace ObriTro
                 return null; // Determine when there is no response. When there is no network, it will wait forever.
             }
             D.Error(url, false);
-            D.Warn(postData, false);
             HttpTask task = new HttpTask(ProcessUrl(url), postData, tag, sType, callback, retry, showError, waitMeta);
             m_taskQueue.Enqueue(task);
             D.Warn(m_taskQueue.Count + " server calls in the queue", false);

@@ -373,7 +373,7 @@ namespace ObriTro
 		/// </summary>
 		public void AddPremiumCurrency( int amount)
 		{
-			if ((premium_currency + amount >= Int32.MaxValue))
+			if (((long)premium_currency + amount >= Int32.MaxValue))
 				premium_currency = Int32.MaxValue;
 			else premium_currency += amount;
 			

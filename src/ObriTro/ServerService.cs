@@ -849,8 +849,7 @@ namespace ObriTro
 
             string requestedData = ObriTroUtilities.GetPostData(postData, true, true, false);
 
-            // The tag argument is not forwarded. The request always goes out with tag 0.
-            HttpTask httpTask = Service.Get<HttpService>().POST(url, requestedData, 0, ServerType.ObriTro, callback, false, false, false);
+            HttpTask httpTask = Service.Get<HttpService>().POST(url, requestedData, tag, ServerType.ObriTro, callback, false, false, false);
 
             return httpTask;
         }

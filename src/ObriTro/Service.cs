@@ -75,7 +75,7 @@ public class Service : MonoBehaviour {
     {
 		// check back key when app on android mode
 		    KeyCode back = KeyCode.Escape;
-		KeyCode menu = KeyCode.Backspace;
+		KeyCode menu = KeyCode.Menu;
         // Unity reports the Android back key as Escape. Back wins if both keys go down in the same
         // frame.
         if (Input.GetKeyDown(back))

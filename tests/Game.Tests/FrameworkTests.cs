@@ -195,6 +195,48 @@ public class FrameworkTests
 	}
 
 	[Fact]
+	public void GameState_SaveWritesTheWholePlayerAndNothingWhileSavingIsDisabled()
+	{
+		GameStateManager state = Service.Get<GameStateManager>();
+		// Random hex barely compresses, so the file is several times the stream's 4 KB buffer.
+		string name = string.Concat(Enumerable.Range(0, 800).Select(i => Guid.NewGuid().ToString("N")));
+		state.GamePlayer = new GamePlayer { name = name };
+		state.saveData(5);
+		EngineHost.Run(0.5f);
+		Assert.Equal(name, new GamePlayerHandler().GetPlayer(5).name);
+
+		state.GamePlayer.isSaveDisable = true;
+		state.GamePlayer.name = "Ann";
+		state.saveData(5);
+		EngineHost.Run(0.5f);
+		Assert.Equal(name, new GamePlayerHandler().GetPlayer(5).name);
+	}
+
+	[Fact]
+	public void Service_EscapeIsTheBackKeyAndMenuTheMenuKey()
+	{
+		var heard = new List<string>();
+		Action back = () => heard.Add("back"), menu = () => heard.Add("menu");
+		Service.Get<ADUtilServiceManager>();
+		ADUtilServiceManager.onAndroidBackClicked += back;
+		ADUtilServiceManager.onAndroidMenuClicked += menu;
+		try
+		{
+			foreach (string key in new[] { "Escape", "Menu", "Backspace" })
+			{
+				EngineHost.Execute("key " + key);
+				heard.Add(key);
+			}
+		}
+		finally
+		{
+			ADUtilServiceManager.onAndroidBackClicked -= back;
+			ADUtilServiceManager.onAndroidMenuClicked -= menu;
+		}
+		Assert.Equal(new[] { "back", "Escape", "menu", "Menu", "Backspace" }, heard);
+	}
+
+	[Fact]
 	public void ServerChecksum_IsMd5HexOfBytesThenSalt()
 	{
 		byte[] body = Encoding.UTF8.GetBytes("{\"GB_ZIP_DATA\":\"abc\"}");

@@ -109,6 +109,7 @@ public class ServerTests : ServerTestBase
 		Assert.Equal(player.player_key, JsonReader.Deserialize<LoginResponse>(session.GetDecodedResponse()).player_key);
 		Assert.Equal(m_server.BaseUrl + "/files/", session.config_data.dlc_base_url);
 		Assert.True(((HttpResponse)Answer(cb => server.RedeemCode("CODE", 3, cb))[0]).IsSuccess());
+		Assert.Equal(4, Answer(cb => server.GetFreeDiamonds(4, 10, cb))[1]);
 	}
 
 	[Fact]
@@ -205,8 +206,22 @@ public class ServerGameLoaderTests : ServerTestBase
 		Assert.False(popups.IsPolling);
 		second.Log.Clear();
 
-		GameLoader.Instance.MigrateSocial();
-		Assert.True(EngineHost.RunUntil(() => state.m_GB_DEFAULT.player_key == firstKey, 5f));
+		var log = new StringWriter();
+		TextWriter stderr = Console.Error;
+		Console.SetError(log);
+		try
+		{
+			GameLoader.Instance.MigrateSocial();
+			Assert.True(EngineHost.RunUntil(() => state.m_GB_DEFAULT.player_key == firstKey, 5f));
+		}
+		finally
+		{
+			Console.SetError(stderr);
+		}
+		// The reply's tokens are not written to the log.
+		Assert.Contains("MigrateSocial successful", log.ToString());
+		Assert.DoesNotContain("session_token", log.ToString());
+		Assert.DoesNotContain("player_token", log.ToString());
 		Assert.Equal(firstKey, state.GamePlayer.game_user_id);
 		Assert.Equal("stand-in-1", state.m_GB_DEFAULT.server_identifier);
 
