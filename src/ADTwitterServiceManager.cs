@@ -53,9 +53,9 @@ public class ADTwitterServiceManager : MonoBehaviour
         ADTwitterBinding.Logout();		
     }
 	
-    public static void GetLoggedinUsersName()
+    public static string GetLoggedinUsersName()
     {
-        ADTwitterBinding.LoggedInUsername();		
+        return ADTwitterBinding.LoggedInUsername();		
     }
 	
     public static void PostStatusUpdate(string status)

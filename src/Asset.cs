@@ -42,7 +42,7 @@ public sealed class Asset
 
 		if (fromStreamingAsset)
 		{
-            url = "GameUtility.StreamingAssetPath()/" + FilePath;
+            url = "file:///" + Application.streamingAssetsPath + "/" + FilePath;
 		}
 
 		else
@@ -188,7 +188,7 @@ public sealed class AssetGroup
 		string url = string.Empty;
 		if (initialAsset)
 		{
-            url = "GameUtility.StreamingAssetPath()/" + FilePath;
+            url = "file:///" + Application.streamingAssetsPath + "/" + FilePath;
 		}
 		else
 		{
@@ -279,10 +279,11 @@ public sealed class AssetGroup
 				keys.Clear();
 			}
 
-			catch(Exception)
+			catch(Exception ex)
 			{
 				// On an exception Values becomes null and m_done is still set, so callers must
 				// handle null.
+				D.Error("Load asset failed from " + url + "! " + ex.Message);
 				m_assetsMap = null;
 				m_www.Dispose();
 				m_www = null;

@@ -24,9 +24,9 @@ public class FrameRate : MonoBehaviour
 
 	void Update () 
 	{
-		m_timeLeft -= Time.deltaTime;
+		m_timeLeft -= Time.unscaledDeltaTime;
 		// A scale of 0 counts as 0 FPS, so paused frames drag the average down.
-		m_accum += Time.timeScale / Time.deltaTime;
+		m_accum += Time.deltaTime > 0 ? Time.timeScale / Time.deltaTime : 0;
 		m_frames++;
 		
 		if( m_timeLeft <= 0.0 )

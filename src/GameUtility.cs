@@ -246,7 +246,7 @@ public class GameUtility
 		}
 
 		
-		return false;		
+		return true;		
 		
 		
 	}

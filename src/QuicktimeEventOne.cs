@@ -60,9 +60,8 @@ public class QuicktimeEventOne : VNQuicktimeEventControl
 
             if (Input.GetKeyDown(KeyCode.Z))
             {
-                // A press adds m_increaseSpeed times one frame's delta, so how much each tap adds
-                // depends on the frame rate.
-                m_progress += m_increaseSpeed * Time.deltaTime;
+                // A press adds m_increaseSpeed, whatever the frame rate.
+                m_progress += m_increaseSpeed;
                 m_ButtonImage.sprite = m_ButtonStates[1];
 
                 // Each press spawns a floating tap label copied from the template, and the
@@ -83,14 +82,13 @@ public class QuicktimeEventOne : VNQuicktimeEventControl
             }
 
             m_ProgressBarImage.fillAmount = m_progress;
-            // Both end checks run in the same frame, so success and timeout may each fire once if
-            // they happen together.
+            // A full bar wins even in the frame the time runs out, so only one end fires.
             if (m_progress >= 1)
                 OnQuickTimeEnd(true);
 
             m_timeLimit -= Time.deltaTime;
 
-            if (m_timeLimit <= 0)
+            if (m_timeLimit <= 0 && m_progress < 1)
                 OnQuickTimeEnd(false);
         }
     }

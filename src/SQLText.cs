@@ -152,10 +152,9 @@ public class SqlText : CSingleton
 				language = "PR";
 			}
 			
-			string buf = string.Empty;
+			// The languages ChangeLanguage can switch to.
+			string buf = "EN,JP,FR,PR,ES";
 			
-			// buf is empty, so this check holds for any non-empty language code and the method
-			// returns early; m_bInit then stays false and s_langEnum stays "EN".
 			if (!buf.Contains (language.ToUpper ())) {
 				//use English as default
 				return;

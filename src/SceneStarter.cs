@@ -338,12 +338,13 @@ public class SceneStarter : MonoBehaviour, IGameLoader {
 
         if(!PlayerPrefs.HasKey("NewGameCount"))
         {
-            // Handlers are added on each time the intro plays and are never removed here, so
-            // repeated starts would stack them.
+            // Handlers are taken off before they are added, so a start after Escape does not stack them.
+            m_skeletonAnimation.state.Event -= MainMenuEvent;
             m_skeletonAnimation.state.Event += MainMenuEvent;
             PlayerPrefs.SetInt("NewGameCount",1);
             m_mainSkeleton.state.SetAnimation(2,"Ghost 2",false);
             m_mainSkeleton.state.TimeScale = 1.25f;
+            m_mainSkeleton.state.End -= GhostAnimation_EndNewGame;
             m_mainSkeleton.state.End += GhostAnimation_EndNewGame;
         }
         else
@@ -354,9 +355,11 @@ public class SceneStarter : MonoBehaviour, IGameLoader {
 
             if(chance < 10)
             {
+                m_skeletonAnimation.state.Event -= MainMenuEvent;
                 m_skeletonAnimation.state.Event += MainMenuEvent;
                 m_mainSkeleton.state.SetAnimation(2,"Ghost 2",false);
                 m_mainSkeleton.state.TimeScale = 1.25f;
+                m_mainSkeleton.state.End -= GhostAnimation_EndNewGame;
                 m_mainSkeleton.state.End += GhostAnimation_EndNewGame;
             }
             else

@@ -28,10 +28,10 @@ public class ScrollViewTrial : MonoBehaviour
 
     void OnGUI()
     {
-        // The content rect is half the screen width wide and a full screen width tall, so the view
-        // only scrolls when that is bigger than the visible area.
+        // The content rect is a full screen width wide, as a row of five buttons is, and as tall,
+        // so the view scrolls both ways to reach every button.
         scrollposition = GUI.BeginScrollView(new Rect(Screen.width * 0.2f, Screen.height * 0.2f, Screen.width * 0.6f, Screen.height * 0.6f),
-            scrollposition, new Rect(0, 0, Screen.width * 0.5f, Screen.width));
+            scrollposition, new Rect(0, 0, Screen.width, Screen.width));
         Debug.Log(scrollposition);
 
         for (int i = 0; i < 4; ++i)

@@ -394,6 +394,8 @@ public class TreeTask : Task
 	{
 		if (m_currentTrunk == null)
 		{
+			m_isTrunkRunning = false;
+			m_running = false;
 			yield break;
 		}
 		
@@ -472,8 +474,8 @@ public class TreeTask : Task
 	}
 
 	/// <summary>
-	/// Appends at the tip by setting only the forward link. The new node's parent is left as it
-	/// was.
+	/// Appends at the tip. When the tip has a branch it becomes the new node's parent, so that
+	/// branch is paused, killed and waited for with the tree.
 	/// </summary>
 	public void addNode(TreeNodeTask node)
 	{
@@ -489,6 +491,8 @@ public class TreeTask : Task
 		}
 		else
 		{
+			if (m_tipTrunk.nextBranches != null)
+				node.setParent(m_tipTrunk);
 			m_tipTrunk.setNextTrunk(node);
 			m_tipTrunk = node;
 		}
@@ -521,6 +525,8 @@ public class TreeTask : Task
 		}
 		else
 		{
+			if (m_tipTrunk.nextBranches != null)
+				newNode.setParent(m_tipTrunk);
 			m_tipTrunk.setNextTrunk(newNode);
 			m_tipTrunk = newNode;
 		}

@@ -163,7 +163,8 @@ public class TweenFade : MonoBehaviour
     {
         // Stops any fade still running so two sequences never write alpha at once.
         StopAllCoroutines();
-        StartCoroutine("FadeSequence", newFadeTime);
+        fadeTime = newFadeTime;
+        StartCoroutine("FadeSequence");
     }
 
     #region API
@@ -176,12 +177,12 @@ public class TweenFade : MonoBehaviour
     {
         fromAlpha = 0;
         toAlpha = 1;
-        fromAlphaValue = fromAlpha;
-        toAlphaValue = toAlpha;
         fadeTime = time;
 
         Init();
         StopCoroutine("FadeSequence");
+        fromAlphaValue = fromAlpha;
+        toAlphaValue = toAlpha;
 
         LerpT = 0;
         yield return this.StartTask(FadeSequence()).UntilDone;
@@ -194,12 +195,12 @@ public class TweenFade : MonoBehaviour
     {
         fromAlpha = 1;
         toAlpha = 0;
-        fromAlphaValue = fromAlpha;
-        toAlphaValue = toAlpha;
         fadeTime = time;
 
         Init();
         StopCoroutine("FadeSequence");
+        fromAlphaValue = fromAlpha;
+        toAlphaValue = toAlpha;
 
         LerpT = 0;
         yield return this.StartTask(FadeSequence()).UntilDone;

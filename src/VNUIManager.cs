@@ -192,16 +192,16 @@ public class VNUIManager : MonoBehaviour {
 			m_tagIndex += 3; //size of <b>
 		}
 
-		// Closing only moves the insert point past the closing tag already written; a closing
-		// token with no matching open flag is not consumed here.
-		if(isItalized && word == "[/i]") {
+		// Closing moves the insert point past the closing tag already written; a closing token
+		// with no matching open flag is only skipped.
+		if(word == "[/i]") {
+			m_tagIndex += isItalized ? 4 : 0; //size of </i>
 			isItalized = false;
-			m_tagIndex += 4; //size of </i>
 			m_currentWordIndex++;
 		}
-		if(isBold && word == "[/b]") {
+		if(word == "[/b]") {
+			m_tagIndex += isBold ? 4 : 0; //size of </b>
 			isBold = false;
-			m_tagIndex += 4; //size of </b>
 			m_currentWordIndex++;
 		}
 	}
@@ -576,11 +576,13 @@ public class VNUIManager : MonoBehaviour {
 		
 
 		Dictionary<string, object> tempBGInfo = info.Get<Dictionary<string, object>>("VNBg");
-		// Requires "VNBg" in the save; ToDict leaves it out when no background existed.
-		string bgName = tempBGInfo["BGName"].ToString(); //if not in  dictionary in constructorial a problem exists
-		BGChange(bgName, 1f);
-		if(m_VNSpriteBG != null) {
-			m_VNSpriteBG.FromDict(new DictionaryExtended(tempBGInfo));
+		// ToDict leaves "VNBg" out when no background existed, and then none is restored.
+		if(tempBGInfo != null) {
+			string bgName = tempBGInfo["BGName"].ToString(); //if not in  dictionary in constructorial a problem exists
+			BGChange(bgName, 1f);
+			if(m_VNSpriteBG != null) {
+				m_VNSpriteBG.FromDict(new DictionaryExtended(tempBGInfo));
+			}
 		}
 		
 		Dictionary<string, object> charInfo = new Dictionary<string, object>();

@@ -175,7 +175,7 @@ public static partial class GameLayouts
 			.Set("m_TapTemplate", tapText)
 			.Set("m_quicktimeEvent", area.gameObject)
 			.Set("m_decaySpeed", 0.5f)
-			.Set("m_increaseSpeed", 5f)
+			.Set("m_increaseSpeed", 5f / 30f)
 			.Set("m_timeLimit", 5f);
 		return root;
 	}

@@ -271,7 +271,7 @@ namespace UnityExtensions
 					Vector3 localPosition2 = obj.transform.localPosition;
 					deltaDistY = groundY2 - localPosition2.y;
 				}
-				obj.transform.Translate(speedX * deltaTime, deltaDistY, speedZ * deltaTime, Space.Self);
+				obj.transform.localPosition += new Vector3(speedX * deltaTime, deltaDistY, speedZ * deltaTime);
 				speedY -= absAcceleration * deltaTime;
 				yield return new WaitForFixedUpdate();
 				localPosition = obj.transform.localPosition;

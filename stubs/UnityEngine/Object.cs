@@ -141,6 +141,7 @@ namespace UnityEngine
 		{
 			var m = Engine.FindMethod(GetType(), methodName);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			if (m.GetParameters().Length == 0 && value != null) { Debug.LogError("Calling function " + methodName + " with 1 parameter but the function requires 0."); return null; }
 			object[] args = m.GetParameters().Length == 0 ? null : new[] { value };
 			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, args), methodName);
 		}

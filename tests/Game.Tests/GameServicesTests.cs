@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using ObriTro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
@@ -85,5 +86,25 @@ public class GameServicesTests
 		EngineHost.Run(0.5f);
 		Assert.Equal(1, calls);
 		Assert.True(EngineHost.RunUntil(() => calls == 2, 1f));
+	}
+
+	[Fact]
+	public void FadeInEndsOpaqueAndFadeOutClearOnADisabledInverseFadeToo()
+	{
+		Boot();
+		var go = new GameObject("Fader");
+		Image image = go.AddComponent<Image>();
+		TweenFade fade = go.AddComponent<TweenFade>();
+		fade.finishEvent = new UnityEngine.Events.UnityEvent();
+		EngineHost.Run(1f);
+		Assert.False(fade.enabled);
+		fade.isInverse = true;
+
+		ObriTro.Task fadeIn = ObriTro.Task.Create(fade.FadeInCoroutine(0.2f));
+		Assert.True(EngineHost.RunUntil(() => !fadeIn.Running, 1f));
+		Assert.Equal(1f, image.color.a);
+		ObriTro.Task fadeOut = ObriTro.Task.Create(fade.FadeOutCoroutine(0.2f));
+		Assert.True(EngineHost.RunUntil(() => !fadeOut.Running, 1f));
+		Assert.Equal(0f, image.color.a);
 	}
 }

@@ -442,6 +442,12 @@ public class ServerAssetTests : ServerTestBase
 		Assert.Equal("text of Banner.txt", ((TextAsset)ui.Value).text);
 		Assert.Equal(new[] { "Click" }, some.Values.Keys);
 		Assert.IsType<AudioClip>(some.Values["Click"]);
+		string shipped = Path.Combine(Application.streamingAssetsPath, "Shipped");
+		Directory.CreateDirectory(shipped);
+		File.WriteAllBytes(Path.Combine(shipped, "intro.assetbundle"), Bundle("Logo.txt"));
+		Asset intro = assets.LoadFromBundle("Shipped", "intro", true);
+		Assert.True(EngineHost.RunUntil(() => intro.Value != null, 5f));
+		Assert.Equal("text of Logo.txt", ((TextAsset)intro.Value).text);
 		assets.UnLoadFromBundle("Bundles", "ui");
 		Assert.Null(ui.Value);
 		Assert.NotSame(ui, assets.LoadFromBundle("Bundles", "ui"));
@@ -494,6 +500,7 @@ public class ServerTextTests : ServerTestBase
 		Sql(shipped, "insert into localized_texts values ($0, $1, $2)", "GREETING", "Welcome back", "Okaeri");
 		SqlText text = Service.Get<SqlText>();
 		text.LoadLanguageSetting();
+		Assert.True(text.IsInit());
 		text.ConfigureDb(GameConstants.SQLITE_DB_FILE_NAME);
 
 		var first = new GameObject("First");
@@ -539,5 +546,18 @@ public class ServerHelperTests
 		tree.Start();
 		Assert.True(EngineHost.RunUntil(() => !tree.Running, 2f));
 		Assert.Equal(new[] { "start trunk 1", "end trunk 1", "start branch 1", "start trunk 2", "end trunk 2", "end branch 1", "start trunk 3", "end trunk 3" }, log);
+
+		var empty = new TreeTask(host, true);
+		empty.Start();
+		Assert.True(EngineHost.RunUntil(() => !empty.Running && !empty.isTrunkRunning, 1f));
+
+		// A branch given to addNode keeps the tree running until it ends too.
+		log.Clear();
+		var branched = new TreeTask(host);
+		branched.addNode(Steps(log, "trunk A", 1), new Task(host, Steps(log, "branch A", 6)));
+		branched.addNode(Steps(log, "trunk B", 1));
+		branched.Start();
+		Assert.True(EngineHost.RunUntil(() => !branched.Running, 2f));
+		Assert.Equal("end branch A", log[log.Count - 1]);
 	}
 }
