@@ -191,15 +191,6 @@ namespace ObriTro
 				}
 			}
 		}
-		
-		private void OnWriteBytesComplete(IAsyncResult AsyncResult)
-		{
-			// Cleared before EndWrite, so it is reset even if EndWrite throws.
-			is_writing = false;
-			
-			FileStream fs = (FileStream)AsyncResult.AsyncState;
-			fs.EndWrite(AsyncResult);
-		}
 
 
 		public void RestoreComplete(bool isSuccess)
