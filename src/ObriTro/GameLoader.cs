@@ -18,7 +18,7 @@ namespace ObriTro
 
 		bool m_isConfigured;
 		IGameLoader m_gameLoader;
-		public IGameLoader M_gameLoader{
+		public IGameLoader LoaderDelegate{
 			get{return m_gameLoader;}
 		}
 
@@ -169,7 +169,7 @@ namespace ObriTro
 						m_gamestate.GamePlayer = null;
 						
 						ResponseStatus gamestate = new ResponseStatus(StatusCode.GAME_STATE_PLAYER_KEY_MISMATCH, string.Empty);
-						M_gameLoader.LoadingFailed(m_loadingStatus, gamestate);
+						LoaderDelegate.LoadingFailed(m_loadingStatus, gamestate);
 						return;
 					}
 				}
@@ -249,7 +249,7 @@ namespace ObriTro
                     else
                     {
                         ResponseStatus gamestate = new ResponseStatus(StatusCode.GAME_STATE_NOT_LOADED, string.Empty);
-                        M_gameLoader.LoadingFailed(m_loadingStatus, gamestate);
+                        LoaderDelegate.LoadingFailed(m_loadingStatus, gamestate);
                         return;
                     }
                 }

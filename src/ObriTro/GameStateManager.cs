@@ -45,7 +45,7 @@ namespace ObriTro
 		public delegate void OnGameStatePostedToS3(bool success);
 		public static event OnGameStatePostedToS3 OnStatePosted;
 
-		private bool _ISAUTOSAVE;
+		private bool _isAutoSave;
 		
 		void Awake()
 		{
@@ -86,7 +86,7 @@ namespace ObriTro
 			set { player = value; 
 				
 				// With auto-save on, every new player starts another save loop on slot 0.
-				if(_ISAUTOSAVE)
+				if(_isAutoSave)
 					this.StartTask(CheckDirtyData(0)); // check the game state for updates...
 			}
 		}
@@ -115,7 +115,7 @@ namespace ObriTro
 					PersistData(slotID); // saves whatever data is immediacy available at the end of the loop..
           
 				// check the game state for updates... if auto save is runningc
-				if(_ISAUTOSAVE)
+				if(_isAutoSave)
 					yield return new WaitForSeconds(1f);
 				else
 					break; //dont continue if auto save isnt running..
@@ -138,9 +138,7 @@ namespace ObriTro
             get
             {
            		//slot 1 naming
-				string play2 = LocalPath.GameStatePath + ObriTroUtilities.GameStateFileName();
-
-                return play2;
+				return LocalPath.GameStatePath + ObriTroUtilities.GameStateFileName();
             }
         }
 		
@@ -160,21 +158,21 @@ namespace ObriTro
 			// A reader must undo these steps in reverse: UTF-8 decode, decrypt, Base64 decode,
 			// gunzip.
 			byte[] zipbytes  = GZipStream.CompressString(content);
-			string cont      = ObriTroUtilities.EncodeBytesToBase64(zipbytes);
-			string final     = cont.Encrypt();
-			byte[] unziptext = Encoding.UTF8.GetBytes(final);
+			string base64    = ObriTroUtilities.EncodeBytesToBase64(zipbytes);
+			string encrypted = base64.Encrypt();
+			byte[] fileBytes = Encoding.UTF8.GetBytes(encrypted);
 			using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
 			{
 				try
 				{
 					// OpenOrCreate keeps an existing file's length, so SetLength drops old bytes
 					// when the new content is shorter.
-					fs.SetLength(unziptext.Length);
+					fs.SetLength(fileBytes.Length);
 					fs.Flush();
 					
 					// While set, the saves in CheckDirtyData are skipped until the write ends.
 					is_writing = true;
-					fs.Write(unziptext, 0/* offeset */, unziptext.Length);
+					fs.Write(fileBytes, 0/* offeset */, fileBytes.Length);
 					fs.Flush();
 					is_writing = false;
 				}

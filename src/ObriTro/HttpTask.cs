@@ -95,7 +95,7 @@ namespace ObriTro
         /// Minimum request duration in seconds. A reply arriving after 0.1 s waits another 0.3 s
         /// before it is handled.
         /// </summary>
-        private readonly float m_mimTime = 0.4f;
+        private readonly float m_minTime = 0.4f;
         /// <summary>
         /// Seconds of unchanged progress, not total duration. A slow transfer that keeps moving
         /// never times out.
@@ -114,7 +114,7 @@ namespace ObriTro
         private ServerType m_serverType;
         private bool m_forceRetry;
         private bool m_showError;
-        private bool m_WaitMeta;
+        private bool m_waitMeta;
 
         private bool m_requesting = false;
         private byte[] m_postBytes;
@@ -131,7 +131,7 @@ namespace ObriTro
             m_serverType = type;
             m_forceRetry = retry;
             m_showError = showError;
-            m_WaitMeta = waitMetaUpdated;
+            m_waitMeta = waitMetaUpdated;
         }
 
         public HttpTask(string url, string postData, int tag, ServerType type, BELRENEXAction callback, bool retry, bool showError, bool waitMetaUpdated = false)
@@ -140,15 +140,14 @@ namespace ObriTro
             m_requestUri = url;
             m_requesting = true;
             m_requestType = RequestType.POST;
-            UTF8Encoding encoding = new UTF8Encoding();
             // Stored as raw UTF-8 here. Compression and wrapping happen in Request.
-            m_postBytes = encoding.GetBytes(postData);
+            m_postBytes = Encoding.UTF8.GetBytes(postData);
             m_tag = tag;
             m_serverType = type;
             m_forceRetry = retry;
             m_showError = showError;
 
-            m_WaitMeta = waitMetaUpdated;
+            m_waitMeta = waitMetaUpdated;
             }
 
         public string RequestUri
@@ -205,8 +204,7 @@ namespace ObriTro
                 dictData.Add("GB_ZIP_DATA", encodedStr);
                 string strPostData = JsonWriter.Serialize(dictData);
                 
-                UTF8Encoding encoding = new UTF8Encoding();
-                postData = encoding.GetBytes(strPostData);
+                postData = Encoding.UTF8.GetBytes(strPostData);
             }
 
             if (m_serverType == ServerType.GameServer)
@@ -261,11 +259,11 @@ namespace ObriTro
 
                 m_requestTime = Time.time - startTime;
 
-                if (m_requestTime < m_mimTime)
+                if (m_requestTime < m_minTime)
                 {
-                    // Pads short requests up to m_mimTime. A request taking 0.25 s waits another
+                    // Pads short requests up to m_minTime. A request taking 0.25 s waits another
                     // 0.15 s.
-                    yield return new WaitForSeconds(m_mimTime - m_requestTime);
+                    yield return new WaitForSeconds(m_minTime - m_requestTime);
                 }
 
                 // A timeout is recognised by the stall timer, not by isDone.
@@ -382,7 +380,7 @@ namespace ObriTro
                         }
                         m_responseObj.print();
 
-                        if (m_WaitMeta && waitForCallback)
+                        if (m_waitMeta && waitForCallback)
                         {
                             MetaManager.OnMetaUpdated += OnMetaUpdated;
                         }

@@ -55,15 +55,15 @@ namespace ObriTro
 					Dictionary<string, object> inner = (Dictionary<string, object>) p.Value;
 					if (inner != null)
 					{
-						Dictionary<string, string> ff = new Dictionary<string, string>();
+						Dictionary<string, string> values = new Dictionary<string, string>();
 						foreach(KeyValuePair<string,object> pp in inner)
 						{
 							// Values are kept as strings whatever their JSON type, e.g. 3 becomes
 							// "3".
-							ff.Add(pp.Key, pp.Value.ToString());
+							values.Add(pp.Key, pp.Value.ToString());
 						}
 						
-						_assets.Add(p.Key, ff);
+						_assets.Add(p.Key, values);
 					}
 				}
 			}

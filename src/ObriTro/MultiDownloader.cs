@@ -10,7 +10,7 @@ namespace ObriTro
      * restart download for the failed tasks*/
     public sealed class MultiDownloader : IDownloader
     {
-        #region Fileds
+        #region Fields
 
         [SerializeField] private List<Downloader> m_taskQueue;
         private IMultiDownloader m_delegate;
@@ -78,7 +78,7 @@ namespace ObriTro
             if (m_idle && m_task == null)
             {
                 m_idle = false;
-                m_task = Task.Create(ProcessHttpTaskQueue(decompress));
+                m_task = Task.Create(ProcessDownloadQueue(decompress));
             }
             return m_task;
         }
@@ -157,7 +157,7 @@ namespace ObriTro
         }
 
         // New task to dowmloading and save file by using coroutine and delegate
-        private IEnumerator ProcessHttpTaskQueue(bool decompress = false)
+        private IEnumerator ProcessDownloadQueue(bool decompress = false)
         {
             if(m_parallel_load == 0)    // Sequential
             {
