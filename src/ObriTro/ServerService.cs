@@ -29,7 +29,7 @@ namespace ObriTro
 
 			string escapedQueryStr = ObriTroUtilities.EscapeQueryStringFromDictionary(postDic);
 
-			D.Log(("================================================================================    URL :" + url.ToString()));
+			D.Log("================================================================================    URL :" + url);
 
 			HttpTask task = Service.Get<HttpService>().POST(url, escapedQueryStr, tag, ServerType.BELRENEXLive, callback, true, true, false);
 
@@ -55,7 +55,7 @@ namespace ObriTro
 
 			string escapedQueryStr = ObriTroUtilities.EscapeQueryStringFromDictionary(postDic);
 
-			D.Log(("********************************************************************************   URL :" + url.ToString()));
+			D.Log("********************************************************************************   URL :" + url);
 
 			HttpTask task = Service.Get<HttpService>().POST(url, escapedQueryStr, tag, ServerType.BELRENEXLive, callback, true, true, false);
 
@@ -74,8 +74,8 @@ namespace ObriTro
 
 			string escapedQueryStr = ObriTroUtilities.EscapeQueryStringFromDictionary(postDic);
 
-			D.Log(("URL :" + url.ToString()));
-			D.Log(("escapedQueryStr :" + escapedQueryStr.ToString()));
+			D.Log("URL :" + url);
+			D.Log("escapedQueryStr :" + escapedQueryStr);
 
 			HttpTask task = Service.Get<HttpService>().POST(url, escapedQueryStr, tag, ServerType.BELRENEXLive, callback, true, true, false);
 
@@ -92,8 +92,8 @@ namespace ObriTro
 
 			string escapedQueryStr = ObriTroUtilities.EscapeQueryStringFromDictionary(postDic);
 
-			D.Log(("URL :" + url.ToString()));
-			D.Log(("escapedQueryStr :" + escapedQueryStr.ToString()));
+			D.Log("URL :" + url);
+			D.Log("escapedQueryStr :" + escapedQueryStr);
 
 			// This is the only account-server call here whose first flag after the callback is
 			// false. The others on this server pass true, true, false.
@@ -110,8 +110,8 @@ namespace ObriTro
 
 			string escapedQueryStr = ObriTroUtilities.EscapeQueryStringFromDictionary(postDic);
 
-			D.Log(("URL :" + url.ToString()));
-			D.Log(("escapedQueryStr :" + escapedQueryStr.ToString()));
+			D.Log("URL :" + url);
+			D.Log("escapedQueryStr :" + escapedQueryStr);
 
 			HttpTask task = Service.Get<HttpService>().POST(url, escapedQueryStr, tag, ServerType.BELRENEXLive, callback, true, true, false);
 
@@ -130,7 +130,7 @@ namespace ObriTro
 
 			string escapedQueryStr = ObriTroUtilities.EscapeQueryStringFromDictionary(postDic);
 
-			D.Log(("URL :" + url.ToString()));
+			D.Log("URL :" + url);
 
 			HttpTask task = Service.Get<HttpService>().POST(url, escapedQueryStr, tag, ServerType.BELRENEXLive, callback, true, true, false);
 
@@ -178,7 +178,7 @@ namespace ObriTro
 
 			string escapedQueryStr = ObriTroUtilities.EscapeQueryStringFromDictionary(postDic);
 
-			D.Log(("URL :" + url.ToString()));
+			D.Log("URL :" + url);
 
 			HttpTask task = Service.Get<HttpService>().POST(url, escapedQueryStr, tag, ServerType.BELRENEXLive, callback, true, true, false);
 
