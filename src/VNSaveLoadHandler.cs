@@ -78,13 +78,13 @@ public class VNSaveLoadHandler : MonoBehaviour
 
 	private void PopulateSaveLoadPanel()
 	{
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < slotPerPage; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_saveLoadButtonTemplate);
-			gameObject.SetActive(true);
-			gameObject.transform.SetParent(this.m_scrollContentPanel.transform, false);
-			gameObject.transform.localScale = Vector3.one;
-			this.m_buttonList.Add(gameObject.GetComponent<SaveLoadButton>());
+			GameObject slotButton = UnityEngine.Object.Instantiate<GameObject>(this.m_saveLoadButtonTemplate);
+			slotButton.SetActive(true);
+			slotButton.transform.SetParent(this.m_scrollContentPanel.transform, false);
+			slotButton.transform.localScale = Vector3.one;
+			this.m_buttonList.Add(slotButton.GetComponent<SaveLoadButton>());
 		}
 	}
 
@@ -94,41 +94,41 @@ public class VNSaveLoadHandler : MonoBehaviour
 		if (pageNo != this.currentpage)
 		{
 			this.currentpage = pageNo;
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < pageAmount; i++)
 			{
 				this.m_pageButton[i].GetComponent<PageButtonHandler>().ButtonColorOff();
 			}
 			// pageNo is 1-based; values outside 1 to 10 throw on m_pageButton.
 			this.m_pageButton[pageNo - 1].GetComponent<PageButtonHandler>().ButtonColorOn();
 			// First slot id on the page, e.g. page 3 starts at 2 * 8 = 16.
-			int num = (pageNo - 1) * this.m_buttonList.Count;
+			int firstSlotId = (pageNo - 1) * this.m_buttonList.Count;
 			for (int j = 0; j < this.m_buttonList.Count; j++)
 			{
-				this.m_buttonList[j].Init(j + num, new BELRENEXAction(this.ButtonClicked), this.m_isLoad);
+				this.m_buttonList[j].Init(j + firstSlotId, new BELRENEXAction(this.ButtonClicked), this.m_isLoad);
 			}
-            Color color = this.m_previousButton.GetComponent<Image>().color;
-			if (color.a != 1f)
+            Color previousColor = this.m_previousButton.GetComponent<Image>().color;
+			if (previousColor.a != 1f)
 			{
-				color.a = 1f;
-				this.m_previousButton.GetComponent<Image>().color = color;
+				previousColor.a = 1f;
+				this.m_previousButton.GetComponent<Image>().color = previousColor;
 			}
-            Color color2 = this.m_nextButton.GetComponent<Image>().color;
-			if (color2.a != 1f)
+            Color nextColor = this.m_nextButton.GetComponent<Image>().color;
+			if (nextColor.a != 1f)
 			{
-				color2.a = 1f;
-				this.m_nextButton.GetComponent<Image>().color = color2;
+				nextColor.a = 1f;
+				this.m_nextButton.GetComponent<Image>().color = nextColor;
 			}
 			// Dims the arrow at either end of the page range; NextButton and PreviousButton also
 			// refuse to move past it.
 			if (pageNo == 1)
 			{
-				color.a = 0.4f;
-				this.m_previousButton.GetComponent<Image>().color = color;
+				previousColor.a = 0.4f;
+				this.m_previousButton.GetComponent<Image>().color = previousColor;
 			}
-			if (pageNo == 10)
+			if (pageNo == pageAmount)
 			{
-				color2.a = 0.4f;
-				this.m_nextButton.GetComponent<Image>().color = color2;
+				nextColor.a = 0.4f;
+				this.m_nextButton.GetComponent<Image>().color = nextColor;
 			}
 		}
 	}
@@ -136,7 +136,7 @@ public class VNSaveLoadHandler : MonoBehaviour
 	public void NextButton()
 	{
 		Service.Get<SoundService>().PlayOneShot("MouseButtonClick", null, 1f, 1f, 128);
-		if (this.currentpage < 10)
+		if (this.currentpage < pageAmount)
 		{
 			int pageNo = this.currentpage + 1;
 			this.InitSaveLoadPanelData(pageNo);
@@ -156,19 +156,19 @@ public class VNSaveLoadHandler : MonoBehaviour
 	public void ButtonClicked(object[] param)
 	{
 		Service.Get<SoundService>().PlayOneShot("MouseButtonClick", null, 1f, 1f, 128);
-		int num = (int)param[0];
+		int slotId = (int)param[0];
 		if (this.m_isLoad)
 		{
-			this.LoadGame(num);
+			this.LoadGame(slotId);
 		}
-		else if (PlayerPrefs.HasKey("saveFileDate_" + num))
+		else if (PlayerPrefs.HasKey("saveFileDate_" + slotId))
 		{
-			string text = "Are you sure you want to overwrite this save file?";
-			Service.Get<PopupService>().ShowConfirmationCanvas(SaveCachedPopup.SAVE_OVERWRITE, text, this, num);
+			string message = "Are you sure you want to overwrite this save file?";
+			Service.Get<PopupService>().ShowConfirmationCanvas(SaveCachedPopup.SAVE_OVERWRITE, message, this, slotId);
 		}
 		else
 		{
-			this.SaveGame(num);
+			this.SaveGame(slotId);
 		}
 	}
 
@@ -207,7 +207,7 @@ public class VNSaveLoadHandler : MonoBehaviour
 		GameUtility.GetGameStateManager().saveData(id);
 		// Seconds since the Unix epoch; the int cast holds until early 2038.
 		System.TimeSpan timeSpan = DateTime.UtcNow - new DateTime(1970, 1, 1);
-		int value = (int)timeSpan.TotalSeconds;
+		int saveDate = (int)timeSpan.TotalSeconds;
 		// m_onSaveGame is null when Init got no callback, which makes this throw for a save-mode
 		// panel.
 		this.m_onSaveGame.Invoke(new object[]
@@ -216,7 +216,7 @@ public class VNSaveLoadHandler : MonoBehaviour
 		});
 		// The date key is written after the save, and its presence is what makes ButtonClicked ask
 		// before overwriting.
-		PlayerPrefs.SetInt("saveFileDate_" + id, value);
+		PlayerPrefs.SetInt("saveFileDate_" + id, saveDate);
 		PlayerPrefs.SetString("saveFileTitle_" + id, GameUtility.GetGamePlayer().getStageTitle());
 	}
 
@@ -226,11 +226,11 @@ public class VNSaveLoadHandler : MonoBehaviour
 	/// </summary>
 	public void onSaveCompleted(int slot)
 	{
-		foreach (SaveLoadButton current in this.m_buttonList)
+		foreach (SaveLoadButton button in this.m_buttonList)
 		{
-			if (current.ID == slot)
+			if (button.ID == slot)
 			{
-				current.UpdateLooks();
+				button.UpdateLooks();
 			}
 		}
 	}
