@@ -51,19 +51,19 @@ public class QuestionTrial : MonoBehaviour
     /// Choice text comes from dictionary keys, and each button's id is its index in enumeration
     /// order, which OnClick uses to find the same entry again.
     /// </summary>
-    public IEnumerator delay(Dictionary<string, List<string>> choices, bool isLoad,string question)
+    public IEnumerator ShowChoices(Dictionary<string, List<string>> choices, bool isLoad,string question)
     {
         yield return new WaitForSeconds(0.0f);
         m_currQuestion = question;
         RectTransform buttontrans = m_questionChoices.GetComponent<RectTransform>();
         m_currDict = choices;
-        int m_numberofchoices = choices.Count;
+        int numberOfChoices = choices.Count;
 
         // Starts the first button high enough that the column is roughly centred on zero, e.g. 3
         // choices at height 40 start at 40.
-        float m_startpos = (m_numberofchoices - 1) * (buttontrans.sizeDelta.y / 2);
+        float startPos = (numberOfChoices - 1) * (buttontrans.sizeDelta.y / 2);
 
-        float midx = 0;
+        float nextY = 0;
         float spaceBetween = 8;
 
         for (int i = 0; i < choices.Count; i++)
@@ -72,22 +72,22 @@ public class QuestionTrial : MonoBehaviour
             {
                 // The first button sits at the computed start; each later one sits one button
                 // height plus spaceBetween below the previous one.
-                GameObject button = Instantiate(m_questionChoices, new Vector2(m_questionChoices.transform.localPosition.x, m_startpos), Quaternion.identity) as GameObject;
+                GameObject button = Instantiate(m_questionChoices, new Vector2(m_questionChoices.transform.localPosition.x, startPos), Quaternion.identity);
                 button.transform.SetParent(m_buttonsParent.transform, false);
                 button.GetComponentInChildren<Text>().text = choices.ElementAt(i).Key;
                 button.GetComponentInChildren<QuestionButton>().id = i;
             }
             else
             {
-                GameObject button = Instantiate(m_questionChoices, new Vector2(m_questionChoices.transform.localPosition.x, midx), Quaternion.identity) as GameObject;
+                GameObject button = Instantiate(m_questionChoices, new Vector2(m_questionChoices.transform.localPosition.x, nextY), Quaternion.identity);
                 button.transform.SetParent(m_buttonsParent.transform, false);
-                m_startpos = midx;
+                startPos = nextY;
                 button.GetComponentInChildren<Text>().text = choices.ElementAt(i).Key;
                 button.GetComponentInChildren<QuestionButton>().id = i;
             }
 
             // With height 40 and spacing 8, buttons land at 40, -8, -56 for three choices.
-            midx = m_startpos - buttontrans.sizeDelta.y - spaceBetween;
+            nextY = startPos - buttontrans.sizeDelta.y - spaceBetween;
         }
 
 
@@ -126,11 +126,10 @@ public class QuestionTrial : MonoBehaviour
     /// </summary>
     void OnClick(params object[] param)
     {
-        Dictionary<string, List<string>> tempDict = m_currDict;
         var choice = m_currDict.ElementAt((int)param[0]);
         // Applies the list of values stored for the chosen answer before the event is sent and the
         // object goes away.
-        GameUtility.ParseAndSetValues(tempDict[choice.Key]);
+        GameUtility.ParseAndSetValues(m_currDict[choice.Key]);
 
         string eventName = "choice";
 
@@ -161,7 +160,7 @@ public class QuestionTrial : MonoBehaviour
     }
 
     /// <summary>
-    /// Raised when a sentence finishes, it reveals the buttons that delay left hidden.
+    /// Raised when a sentence finishes, it reveals the buttons that ShowChoices left hidden.
     /// </summary>
     public void TransitionTaskCompleted(params object[] param)
     {

@@ -346,8 +346,7 @@ public class VNManager : MonoBehaviour {
 		}
 		if (currentItem.transition != null && currentItem.transition!=String.Empty)
 		{
-			VNManagerState parsedValue = (VNManagerState)Enum.Parse (typeof(VNManagerState), currentItem.transition, true);
-			toState = parsedValue;
+			toState = (VNManagerState)Enum.Parse (typeof(VNManagerState), currentItem.transition, true);
 			// An autonext above 9999 together with a transition means "advance when the transition
 			// finishes" instead of after a timer. The flag is consumed in TransitionTaskCompleted.
 			if (currentItem.autonext > 9999.0f) {
@@ -443,7 +442,7 @@ public class VNManager : MonoBehaviour {
 				break;
 			
 			case VNActions.bgmove:
-				m_uiManager.BGMove(new Vector2( (float)currentItem.posX,(float)currentItem.posY) , currentItem.speed ,new BELRENEXAction(TransitionTaskCompleted));
+				m_uiManager.BGMove(new Vector2( currentItem.posX,currentItem.posY) , currentItem.speed ,new BELRENEXAction(TransitionTaskCompleted));
 				break;
 			
 			case VNActions.bgscale:
@@ -637,7 +636,7 @@ public class VNManager : MonoBehaviour {
 		// Collects the run of consecutive choice items (id 4) that follow the question. It stops
 		// at the first non-choice item or one short of the last item. Each choice's variable1 is
 		// split on '_' into its list.
-		while ( !(m_currentStageIndex >= m_currentStageData.items.Length-1 || m_currentStageData.items[m_currentStageIndex].id != 4) )
+		while ( !(m_currentStageIndex >= m_currentStageData.items.Length-1 || (VNActions)m_currentStageData.items[m_currentStageIndex].id != VNActions.choice) )
 		{
 			List<string> choice = new List<string> (m_currentStageData.items[m_currentStageIndex].variable1.Split ('_'));
 			string value = m_currentStageData.items[m_currentStageIndex].Value;
@@ -801,7 +800,7 @@ public class VNManager : MonoBehaviour {
             
 			var contAction = m_currentStageData.items[m_currentStageIndex];
 
-			if (contAction.id == 5)//IF ADDITIONAL CONDITION PUSH
+			if ((VNActions)contAction.id == VNActions.condition)//IF ADDITIONAL CONDITION PUSH
 			ifStack.Push(true);
 			else if ((VNActions)contAction.id == VNActions.@else)
 			{
@@ -1041,8 +1040,8 @@ public class VNManager : MonoBehaviour {
 		backlogDict = info.Get<Dictionary<string,object>>("Backlog");
 		foreach ( var kvp in backlogDict )
 		{
-			var choiceVals = kvp.Value as string ; 
-			m_dialogDict.Add(kvp.Key , choiceVals );
+			var backlogLine = kvp.Value as string ; 
+			m_dialogDict.Add(kvp.Key , backlogLine );
 		}
 
 		string loadedBGM = info.Get<string>("BGM");

@@ -78,12 +78,12 @@ public class VNOptions : MonoBehaviour
 		Service.Get<SoundService>().PlayOneShot("MouseButtonClick", null, 1f, 1f, 128);
 		// Default text speed slider position; it feeds the Lerp in SaveSettings, giving 1.2 * (1 -
 		// 0.9) = 0.12.
-		float value = 0.9f;
-		float value2 = 0.75f;
-		float value3 = 0.75f;
-		this.m_textSpdSlider.value = value;
-		this.m_BGMSoundSlider.value = value2;
-		this.m_soundFXSlider.value = value3;
+		float defaultTextSpeed = 0.9f;
+		float defaultBGMVolume = 0.75f;
+		float defaultSoundVolume = 0.75f;
+		this.m_textSpdSlider.value = defaultTextSpeed;
+		this.m_BGMSoundSlider.value = defaultBGMVolume;
+		this.m_soundFXSlider.value = defaultSoundVolume;
 		// Defaults select windowed mode; this only takes effect once SaveSettings runs.
 		this.m_windowScreenDisplay.isOn = true;
 	}
@@ -93,9 +93,9 @@ public class VNOptions : MonoBehaviour
 		Service.Get<SoundService>().PlayOneShot("MouseButtonClick", null, 1f, 1f, 128);
 		// Inverts the slider: 0 gives 1.2, 1 gives 0, 0.5 gives 0.6. Both the raw slider value and
 		// this derived value are stored.
-		float value = UnityEngine.Mathf.Lerp(1.2f, 0f, this.m_textSpdSlider.value);
+		float textSpeedValue = UnityEngine.Mathf.Lerp(1.2f, 0f, this.m_textSpdSlider.value);
 		PlayerPrefs.SetFloat("TextSpeed", this.m_textSpdSlider.value);
-		PlayerPrefs.SetFloat("TextSpeedValue", value);
+		PlayerPrefs.SetFloat("TextSpeedValue", textSpeedValue);
 		PlayerPrefs.SetFloat("BGMVolume", this.m_BGMSoundSlider.value);
 		PlayerPrefs.SetFloat("SoundVolume", this.m_soundFXSlider.value);
 		if (this.m_fullScreenDisplay.isOn)

@@ -15,17 +15,17 @@ public class VNQuestionCache
 	public void questionOptions(Dictionary<string, List<string>> options)
 	{
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		foreach (KeyValuePair<string, List<string>> current in options)
+		foreach (KeyValuePair<string, List<string>> option in options)
 		{
-			string text = String.Join("_", current.Value.ToArray<string>());
+			string joinedChoices = String.Join("_", option.Value.ToArray<string>());
 			// Dictionary.Add throws on a duplicate key; an empty list gives an empty string.
-			dictionary.Add(current.Key, text);
+			dictionary.Add(option.Key, joinedChoices);
 		}
 		this.convertedChoices = dictionary;
 	}
 
-	public void questionPosted(string item)
+	public void questionPosted(string question)
 	{
-		this.currentQuestion = item;
+		this.currentQuestion = question;
 	}
 }

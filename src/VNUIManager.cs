@@ -287,12 +287,12 @@ public class VNUIManager : MonoBehaviour {
 		return tempSentence;
 	}
 
-	public void QuestionPopup(Dictionary<string, List<string>> m_Choices, string question, bool isLoad = false) {
-		Object Choices = Resources.Load("UILayers/QuestionCanvas");
+	public void QuestionPopup(Dictionary<string, List<string>> choices, string question, bool isLoad = false) {
+		Object questionCanvasPrefab = Resources.Load("UILayers/QuestionCanvas");
 
-		m_VNQuestionCanvas = Instantiate(Choices) as GameObject;
+		m_VNQuestionCanvas = Instantiate(questionCanvasPrefab) as GameObject;
 		if(m_VNQuestionCanvas) {
-			StartCoroutine(m_VNQuestionCanvas.GetComponent<QuestionTrial>().delay(m_Choices, isLoad, question));
+			StartCoroutine(m_VNQuestionCanvas.GetComponent<QuestionTrial>().ShowChoices(choices, isLoad, question));
 		}
 	}
 
@@ -518,19 +518,19 @@ public class VNUIManager : MonoBehaviour {
 	/// The "VNBg" entry is omitted when there is no background.
 	/// </summary>
 	public Dictionary<string, object> ToDict() {
-		Dictionary<string, object> m_saveData = new Dictionary<string, object>();
+		Dictionary<string, object> saveData = new Dictionary<string, object>();
 
-		m_saveData.Add("VNName", m_currentSpeaker);
+		saveData.Add("VNName", m_currentSpeaker);
 		if(m_VNSpriteBG != null) {
-			m_saveData.Add("VNBg", m_VNSpriteBG.ToDict());
+			saveData.Add("VNBg", m_VNSpriteBG.ToDict());
 		}
 		
-		m_saveData.Add("VNCharacter", charDict() );
-		m_saveData.Add("VNText", m_VNTextBox.text);
-		m_saveData.Add("VNPortrait", portDict());
+		saveData.Add("VNCharacter", charDict() );
+		saveData.Add("VNText", m_VNTextBox.text);
+		saveData.Add("VNPortrait", portDict());
 		
 
-		return m_saveData;
+		return saveData;
 	}
 
 	Dictionary<string, object> charDict() {
