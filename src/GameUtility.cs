@@ -37,15 +37,15 @@ public class GameUtility
 				
 		for(int i = 0; i < conditionString.Length; i++)
 		{
-			char m_currChar = conditionString[i];
+			char currChar = conditionString[i];
 
-			if(m_currChar == ' '){continue;}
+			if(currChar == ' '){continue;}
 
 			if(!hasReachedOperator)
 			{
-				if((operatorType = getCharOperatorValue(m_currChar)) == -1)
+				if((operatorType = getCharOperatorValue(currChar)) == -1)
 				{
-					varName += m_currChar;
+					varName += currChar;
 				}
 				else
 				{
@@ -54,7 +54,7 @@ public class GameUtility
 			}
 			else
 			{
-				operatorValue += m_currChar;
+				operatorValue += currChar;
 			}
 		}
 
@@ -103,11 +103,11 @@ public class GameUtility
 	/// </summary>
 	public static List<Task> generateParallelTaskList(MonoBehaviour mono, List<Task> taskList, int parallelTaskCnt)
 	{
-		List<Task> roleAnimationTaskList = new List<Task>();
+		List<Task> parallelTaskList = new List<Task>();
 		ParallelTasks parTask = new ParallelTasks(mono);
 		if(taskList == null)
 		{
-			return roleAnimationTaskList;
+			return parallelTaskList;
 		}
 
 		for(int i = 0; i < taskList.Count; i++)
@@ -116,13 +116,13 @@ public class GameUtility
 			parTask.addTask(task);
 			if(i % parallelTaskCnt == parallelTaskCnt - 1 || i == taskList.Count - 1)
 			{
-				roleAnimationTaskList.Add(parTask);
+				parallelTaskList.Add(parTask);
 				parTask = new ParallelTasks(mono);
 			}
 		}
 
 
-		return roleAnimationTaskList;
+		return parallelTaskList;
 
 	}
 
@@ -132,21 +132,21 @@ public class GameUtility
 	/// </summary>
 	private static int getCharOperatorValue(char currentChar)
 	{
-		int m_operator = -1;
+		int operatorCode = -1;
 		if(currentChar == '>')
 		{
-			m_operator = 1;
+			operatorCode = (int)VNConditionalOperator.GREATER_THAN;
 		}
 		else if(currentChar == '<')
 		{
-			m_operator = 2;
+			operatorCode = (int)VNConditionalOperator.LESS_THAN;
 		}
 		else if(currentChar == '=')
 		{
-			m_operator = 0;
+			operatorCode = (int)VNConditionalOperator.EQUAL;
 		}
 		
-		return m_operator;
+		return operatorCode;
 	}
 
 	/// <summary>
@@ -171,29 +171,29 @@ public class GameUtility
 			operationValue = string.Empty;
 			intOperationValue = 0;
 
-			bool hasReachedOperator = true;
+			bool isReadingName = true;
 
 			for(int i = 0; i < value[j].Length; i++)
 			{
 				
-				char m_currChar = value[j][i];
+				char currChar = value[j][i];
 				
-				if(m_currChar == ' '){continue;}
+				if(currChar == ' '){continue;}
 
-				if(hasReachedOperator)
+				if(isReadingName)
 				{
-					if((operatorType = getCharValue(m_currChar)) == -1)
+					if((operatorType = getCharValue(currChar)) == -1)
 					{
-						varName += m_currChar;
+						varName += currChar;
 					}
 					else
 					{
-						hasReachedOperator = false;
+						isReadingName = false;
 					}
 				}
 				else
 				{
-					operationValue += m_currChar;
+					operationValue += currChar;
 					Debug.Log (operationValue);
 
 				}
@@ -254,23 +254,23 @@ public class GameUtility
 	/// These codes are compared against VNOperator cast to int. '-' is 0, '=' is 1, '+' is 2, and
 	/// any other character is -1.
 	/// </summary>
-	private static int getCharValue(char m_currChar)
+	private static int getCharValue(char currChar)
 	{
-		int m_operator = -1;
-		if(m_currChar == '=')
+		int operatorCode = -1;
+		if(currChar == '=')
 		{
-			m_operator = 1;
+			operatorCode = (int)VNOperator.EQUAL;
 		}
-		else if(m_currChar == '+')
+		else if(currChar == '+')
 		{
-			m_operator = 2;
+			operatorCode = (int)VNOperator.PLUS;
 		}
-		else if(m_currChar == '-')
+		else if(currChar == '-')
 		{
-			m_operator = 0;
+			operatorCode = (int)VNOperator.MINUS;
 		}
 		
-		return m_operator;
+		return operatorCode;
 	}
 
 }
