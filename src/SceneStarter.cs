@@ -305,8 +305,7 @@ public class SceneStarter : MonoBehaviour, IGameLoader {
     public IGameState GetGamePlayerHandler()
     {
         Debug.LogError("TEST");
-        GamePlayerHandler gamePlayerHandler = new GamePlayerHandler();
-        return gamePlayerHandler;
+        return new GamePlayerHandler();
     }
 
     public string GetClientAppKey()

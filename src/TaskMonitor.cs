@@ -86,18 +86,18 @@ public class TaskMonitor
 		List<Task> finishedTaskList = new List<Task> ();
 
 		while (m_areRunning) {
-			bool tmp = false;
+			bool anyRunning = false;
 			
 			foreach (Task task in m_tasks) {
 				if (task.Running) {
-					tmp = true;
+					anyRunning = true;
 					break;
 				} else {
 					finishedTaskList.Add (task);
 				}
 			}
 
-			m_areRunning = tmp;
+			m_areRunning = anyRunning;
 
 			foreach (Task finishedTask in finishedTaskList) {
 				m_tasks.Remove (finishedTask);

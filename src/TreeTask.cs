@@ -131,14 +131,14 @@ public class TreeNodeTask : Task
 
 	public void setParent (Task task)
 	{
-		TreeNodeTask m_newTask = new TreeNodeTask (task);
-		m_parent = m_newTask;
+		TreeNodeTask newNode = new TreeNodeTask (task);
+		m_parent = newNode;
 	}
 
 	public void setParent (IEnumerator coroutine)
 	{
-		TreeNodeTask m_newTask = new TreeNodeTask (m_monoClass, coroutine);
-		m_parent = m_newTask;
+		TreeNodeTask newNode = new TreeNodeTask (m_monoClass, coroutine);
+		m_parent = newNode;
 	}								
 	
 	public void setNextTrunk (TreeNodeTask task)
@@ -148,14 +148,14 @@ public class TreeNodeTask : Task
 
 	public void setNextTrunk (Task task)
 	{
-		TreeNodeTask m_newTask = new TreeNodeTask (task);
-		m_trunk = m_newTask;
+		TreeNodeTask newNode = new TreeNodeTask (task);
+		m_trunk = newNode;
 	}
 
 	public void setNextTrunk (IEnumerator coroutine)
 	{
-		TreeNodeTask m_newTask = new TreeNodeTask (m_monoClass, coroutine);
-		m_trunk = m_newTask;
+		TreeNodeTask newNode = new TreeNodeTask (m_monoClass, coroutine);
+		m_trunk = newNode;
 	}							
 		
 	public void addNextBranch (Task task)
@@ -281,17 +281,17 @@ public class TreeTask : Task
 	/// </summary>
 	private bool unPauseAllBranches(TreeNodeTask currentTrunk)
 	{
-		bool areAllBranchesFinished = false;
+		bool anyBranchRunning = false;
 		for(TreeNodeTask node = currentTrunk; node.parent != null; node = node.parent)
 		{
 			node.parent.nextBranches.UnPause();	
 			if (node.parent.nextBranches.Running)
 			{
-				areAllBranchesFinished = true;
+				anyBranchRunning = true;
 			}
 		}
 
-		return areAllBranchesFinished;
+		return anyBranchRunning;
 	}
 
 	private void killAllBranches(TreeNodeTask currentTrunk)
@@ -358,7 +358,7 @@ public class TreeTask : Task
 			}
 			else
 			{
-				bool areAllBranchesRunning = unPauseAllBranches(m_currentTrunk);
+				bool anyBranchRunning = unPauseAllBranches(m_currentTrunk);
 				
 				if(m_currentTrunk.nextTrunk != null)
 				{
@@ -368,7 +368,7 @@ public class TreeTask : Task
 				{
 					// After the last trunk, m_isTrunkRunning clears at once. The tree itself keeps
 					// running while any branch on the chain runs.
-					m_running = areAllBranchesRunning;
+					m_running = anyBranchRunning;
 					m_isTrunkRunning = false;
 				}
 			}

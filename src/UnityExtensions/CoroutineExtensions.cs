@@ -17,15 +17,13 @@ namespace UnityExtensions
 		public static ObriTro.Task StartTask (this MonoBehaviour monoClass, IEnumerator coroutine)
 		{
 			// The created Task is queued to run on this MonoBehaviour.
-			var task = ObriTro.Task.Create (monoClass, coroutine);
-			return task;
+			return ObriTro.Task.Create (monoClass, coroutine);
 		}
 
         public static ObriTro.Task StartGlobalTask(this MonoBehaviour monoClass, IEnumerator coroutine)
         {
             // Passes no owner, so the task is not bound to the calling MonoBehaviour.
-            var task = ObriTro.Task.Create( null, coroutine);
-            return task;
+            return ObriTro.Task.Create( null, coroutine);
         }
     }
 }

@@ -106,29 +106,29 @@ namespace UnityExtensions
 		/// <summary>
 		/// Rows split on '\n', columns on '^'. The first row sets the expected column count;
 		/// mismatched rows are still added but logged. Empty lines are skipped but still counted in
-		/// index.
+		/// lineNumber.
 		/// </summary>
 		public static List<List<string>> Parse(this string csvContent)
 		{
-			List<List<string>> list = new List<List<string>>();
-			string[] array = csvContent.Split("\n"[0]);
-			int index = 1;
-			int length = array[0].Split("^"[0]).Length;
-			foreach (string text in array)
+			List<List<string>> rows = new List<List<string>>();
+			string[] lines = csvContent.Split("\n"[0]);
+			int lineNumber = 1;
+			int columnCount = lines[0].Split("^"[0]).Length;
+			foreach (string line in lines)
 			{
-				if (text != string.Empty)
+				if (line != string.Empty)
 				{
-					string[] array2 = text.Split("^"[0]);
-					List<string> item = array2.ToList<string>();
-					list.Add(item);
-					if (array2.Length != length)
+					string[] cells = line.Split("^"[0]);
+					List<string> row = cells.ToList<string>();
+					rows.Add(row);
+					if (cells.Length != columnCount)
 					{
-						Debug.LogError("Something wrong with MTF at line: " + index + " columnCount: " + array2.Length + "/" + length);
+						Debug.LogError("Something wrong with MTF at line: " + lineNumber + " columnCount: " + cells.Length + "/" + columnCount);
 					}
 				}
-				index++;
+				lineNumber++;
 			}
-			return list;
+			return rows;
 		}
 
 		/// <summary>
@@ -137,27 +137,27 @@ namespace UnityExtensions
 		/// </summary>
 		public static List<string> GetJsonFromTable(this List<List<string>> table, int startColume)
 		{
-			List<string> list = new List<string>();
+			List<string> jsonRows = new List<string>();
 			for (int i = 1; i < table.Count; i++)
 			{
-				string text = "{}";
+				string json = "{}";
 				for (int j = startColume; j < table[i].Count; j++)
 				{
-					string text2 = table[0][j].Replace("\r", string.Empty);
-					string text3 = table[i][j].Replace("\r", string.Empty);
-					string str = "\"" + text2 + "\":" + text3;
-					if (text.Equals("{}"))
+					string key = table[0][j].Replace("\r", string.Empty);
+					string value = table[i][j].Replace("\r", string.Empty);
+					string pair = "\"" + key + "\":" + value;
+					if (json.Equals("{}"))
 					{
-						text = text.Insert(1, str);
+						json = json.Insert(1, pair);
 					}
 					else
 					{
-						text = text.Insert(1, str + ",");
+						json = json.Insert(1, pair + ",");
 					}
 				}
-				list.Add(text);
+				jsonRows.Add(json);
 			}
-			return list;
+			return jsonRows;
 		}
 
 		public static void SetParticleEnable(this GameObject particleObject, bool setEnable, bool offImmediately = true)
@@ -232,14 +232,12 @@ namespace UnityExtensions
 			{
 				float deltaTime = Time.deltaTime;
 				deltaDistY = speedY * deltaTime - absAcceleration * deltaTime * deltaTime / 2f;
-				Vector3 position3 = obj.transform.position;
+				Vector3 currentPosition = obj.transform.position;
 				// Clamps the last step so the object lands exactly on groundY and does not pass
 				// through it.
-				if (position3.y + deltaDistY <= groundY)
+				if (currentPosition.y + deltaDistY <= groundY)
 				{
-					float groundY2 = groundY;
-					Vector3 position2 = obj.transform.position;
-					deltaDistY = groundY2 - position2.y;
+					deltaDistY = groundY - obj.transform.position.y;
 				}
 				obj.transform.Translate(speedX * deltaTime, deltaDistY, speedZ * deltaTime, Space.World);
 				speedY -= absAcceleration * deltaTime;
@@ -264,12 +262,10 @@ namespace UnityExtensions
 			{
 				float deltaTime = Time.deltaTime;
 				deltaDistY = speedY * deltaTime - absAcceleration * deltaTime * deltaTime / 2f;
-				Vector3 localPosition3 = obj.transform.localPosition;
-				if (localPosition3.y + deltaDistY <= groundY)
+				Vector3 currentLocalPosition = obj.transform.localPosition;
+				if (currentLocalPosition.y + deltaDistY <= groundY)
 				{
-					float groundY2 = groundY;
-					Vector3 localPosition2 = obj.transform.localPosition;
-					deltaDistY = groundY2 - localPosition2.y;
+					deltaDistY = groundY - obj.transform.localPosition.y;
 				}
 				obj.transform.localPosition += new Vector3(speedX * deltaTime, deltaDistY, speedZ * deltaTime);
 				speedY -= absAcceleration * deltaTime;
