@@ -34,7 +34,7 @@ public class ADUtilServiceManager : CSingleton
 			if (s_instance == null)
 			{
 				s_gameObject = new GameObject("ADUtilServiceManager");
-				s_instance = s_gameObject.AddComponent<ADUtilServiceManager>() as ADUtilServiceManager;
+				s_instance = s_gameObject.AddComponent<ADUtilServiceManager>();
 
 			}
 		}

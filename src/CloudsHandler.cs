@@ -28,7 +28,7 @@ public class CloudsHandler : MonoBehaviour {
 
         for (int i = 0; i < m_numofClouds; i++)
         {
-            GameObject cloud = Instantiate(m_cloudObject, new Vector3(m_posx, Random.Range(m_minYpos, m_maxYpos), -0.2f), Quaternion.identity) as GameObject;
+            GameObject cloud = Instantiate(m_cloudObject, new Vector3(m_posx, Random.Range(m_minYpos, m_maxYpos), -0.2f), Quaternion.identity);
             // The int overload of Random.Range excludes the upper bound, so every index is valid;
             // an empty sprite array would throw here.
             int randNum = Random.Range(0,m_cloudSprites.Length);

@@ -17,11 +17,11 @@ public class GamePlayerHandler : IGameState {
 
     public Player GetPlayer(int slotID)
     {
-        string PATH = LocalPath.GameStatePath;
+        string folderPath = LocalPath.GameStatePath;
         // The slot number is appended directly to the base file name, so slot 3 reads "<name>3" in
         // the game state folder.
-        string fileName = PATH + ObriTroUtilities.GameStateFileName() + slotID;
-        if (!ObriTroUtilities.CheckForExists(PATH, ObriTroUtilities.GameStateFileName() + slotID))
+        string filePath = folderPath + ObriTroUtilities.GameStateFileName() + slotID;
+        if (!ObriTroUtilities.CheckForExists(folderPath, ObriTroUtilities.GameStateFileName() + slotID))
         {
             GamePlayer player = new GamePlayer();
             player.RunDefaultStateScript();
@@ -31,7 +31,7 @@ public class GamePlayerHandler : IGameState {
         {
             try
             {
-                var content = System.IO.File.ReadAllBytes(fileName);
+                var content = System.IO.File.ReadAllBytes(filePath);
                 // An empty file falls through and returns null instead of a default player.
                 if (content != null && content.Length > 0)
                 {

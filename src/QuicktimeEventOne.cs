@@ -66,8 +66,8 @@ public class QuicktimeEventOne : VNQuicktimeEventControl
 
                 // Each press spawns a floating tap label copied from the template, and the
                 // template is hidden until its fade time has passed.
-                var temp = Instantiate(m_TapTemplate.gameObject, m_TapTemplate.transform.position, Quaternion.identity) as GameObject;
-                QuicktimeTapText tapText = temp.GetComponent<QuicktimeTapText>();
+                var tapObject = Instantiate(m_TapTemplate.gameObject, m_TapTemplate.transform.position, Quaternion.identity);
+                QuicktimeTapText tapText = tapObject.GetComponent<QuicktimeTapText>();
                 tapText.gameObject.SetActive(true);
                 tapText.transform.SetParent(m_quicktimeEvent.transform);
                 tapText.transform.localScale = Vector3.one;

@@ -153,9 +153,9 @@ public class SqlText : CSingleton
 			}
 			
 			// The languages ChangeLanguage can switch to.
-			string buf = "EN,JP,FR,PR,ES";
+			string supportedLanguages = "EN,JP,FR,PR,ES";
 			
-			if (!buf.Contains (language.ToUpper ())) {
+			if (!supportedLanguages.Contains (language.ToUpper ())) {
 				//use English as default
 				return;
 			}

@@ -89,7 +89,7 @@ public class SaveLoadButton : MonoBehaviour
         // The stored date is seconds since the Unix epoch in UTC, so 86400 shows as 2 January
         // 1970, 00:00 UTC, formatted with the current culture.
         DateTime date = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-        date = date.AddSeconds(Convert.ToDouble(unixTime));
+        date = date.AddSeconds(unixTime);
         m_dateText.text = date.ToString();
 
         //Set the screenshot
@@ -112,9 +112,7 @@ public class SaveLoadButton : MonoBehaviour
             tex.LoadImage(bytes);
 
             // sprite from texture 
-            Sprite exampleSprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-
-            return exampleSprite;
+            return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         }
         else
         {

@@ -44,16 +44,15 @@ public class Utilities {
 	/// </summary>
 	public static string FormattedTimeSince(long timestamp, bool isExpiredTime) {
 		DateTime dt = ObriTroUtilities.ConvertFromUnixTimestamp(timestamp);
-		DateTime dt1 = DateTime.UtcNow;
+		DateTime now = DateTime.UtcNow;
 		
-		long lSub = (long) (dt1 - dt).TotalSeconds;
+		long lTime = (long) (now - dt).TotalSeconds;
 		string suffix = isExpiredTime ? " later" : " ago";
 		if (isExpiredTime) {
 			// Expiry stamps lie in the future, so the sign is flipped to count time remaining.
-			lSub = lSub * -1;
+			lTime = lTime * -1;
 		}
 		
-		long lTime = lSub;
 		string strTime = string.Empty;
         if (lTime < 60) {
             if (lTime == 0) {
